@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace GardeVik
+{
+    public class Handle : MonoBehaviour
+    {
+
+    }
+}

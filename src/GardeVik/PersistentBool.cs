@@ -1,0 +1,38 @@
+using UnityEngine;
+
+namespace GardeVik
+{
+    public class PersistentBool
+    {
+        string key;
+        bool currentValue;
+        bool valueLoaded = false;
+
+        public PersistentBool(string key, bool defaultValue = false)
+        {
+            this.key = key;
+            currentValue = defaultValue;
+        }
+
+        public bool Value
+        {
+            get
+            {
+                if (!valueLoaded)
+                {
+                    currentValue = PlayerPrefs.GetInt(key, currentValue ? 1 : 0) != 0 ? true : false;
+                    valueLoaded = true;
+                }
+                return currentValue;
+            }
+            set
+            {
+                if (value != currentValue)
+                {
+                    currentValue = value;
+                    PlayerPrefs.SetInt(key, value ? 1 : 0);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace GardeVik.Platform
+{
+  [CreateAssetMenu]
+  public class LeaderboardAsset : PlatformAsset
+  {
+  
+  }
+}
