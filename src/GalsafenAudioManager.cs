@@ -1,5 +1,4 @@
 using GardeVik;
-using GardeVik.Audio;
 using UnityEngine;
 using UnityEngine.Audio;
 

@@ -4,11 +4,9 @@ using GardeVik;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
-using GardeVik.Extensions;
 using GardeVik.Platform;
 using UnityEngine.Events;
 using TextFx;
-using GardeVik.Audio;
 using UnityEngine.Analytics;
 
 using Polyglot;

@@ -3,6 +3,10 @@ using System.Collections;
 
 namespace GardeVik
 {
+    public delegate void CallbackHandler();
+    public delegate void DelayedCallback();
+    public delegate void TransitionCallback(TransitionInstance transition);
+
     public static class Delegates
     {
         public static readonly WaitForFixedUpdate WaitForFixedUpdate = new WaitForFixedUpdate();

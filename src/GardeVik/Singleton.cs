@@ -4,6 +4,9 @@ using System.Reflection;
 
 namespace GardeVik
 {
+	[Flags]
+	public enum SingletonFlags { Default = 0, Persistent = 1, AutoGenerate = 2, AvailableInEditMode = 4 }
+
 	[AttributeUsage(AttributeTargets.Class, Inherited = true)]
 	public class SingletonAttribute : Attribute
     {

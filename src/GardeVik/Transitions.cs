@@ -4,6 +4,8 @@ using System.Collections.Generic;
 
 namespace GardeVik
 {
+	public enum UpdateModes { Update, FixedUpdate, LateUpdate }
+
 	[Singleton("Transition Manager", SingletonFlags.AutoGenerate)]
 	public class Transition : Singleton<Transition>
 	{

@@ -1,0 +1,9 @@
+namespace GardeVik.Platform
+{
+  public enum ProductStatus
+  {
+    Unavailable,
+    Available,
+    Owned
+  }
+}
