@@ -62,9 +62,16 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			SceneManager.Reset();
-			ResetSystems();
+			ResetRendering();
+			ResetPolyglot();
+			ResetSocial();
+			ResetAnalytics();
 		}
-		static partial void ResetSystems();
+		// Each stand-in that keeps state of its own empties it here, in its own file.
+		static partial void ResetRendering();
+		static partial void ResetPolyglot();
+		static partial void ResetSocial();
+		static partial void ResetAnalytics();
 
 		/// <summary>Runs one frame.</summary>
 		public static void Step()
