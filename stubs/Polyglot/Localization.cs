@@ -24,7 +24,7 @@ namespace Polyglot
 
 	public class Localization
 	{
-		static Localization s_instance;
+		internal static Localization s_instance;
 		public static Localization Instance { get { return s_instance ?? (s_instance = new Localization()); } }
 
 		readonly List<ILocalize> m_localize = new List<ILocalize>();
@@ -119,5 +119,14 @@ namespace Polyglot
 			}
 			if (cell.Length > 0 || row.Count > 0) { row.Add(cell.ToString()); yield return row; }
 		}
+	}
+}
+
+namespace UnityEngine
+{
+	public static partial class Host
+	{
+		/// <summary>A fresh Polyglot: English selected, no component registered.</summary>
+		static partial void ResetPolyglot() { Polyglot.Localization.s_instance = null; }
 	}
 }

@@ -8,12 +8,14 @@ namespace Polyglot
 	{
 		protected override void SetText(Text component, string value)
 		{
-			component.text = value;
+			if (component != null) component.text = value;
 		}
 
 		protected override void UpdateAlignment(Text component, LanguageDirection direction)
 		{
-			component.alignment = direction == LanguageDirection.RightToLeft ? TextAnchor.UpperRight : TextAnchor.UpperLeft;
+			// Keeps the row (upper, middle, lower) and moves to that row's right or left anchor.
+			int row = (int)component.alignment / 3;
+			component.alignment = (TextAnchor)(row * 3 + (direction == LanguageDirection.RightToLeft ? 2 : 0));
 		}
 	}
 }
