@@ -14,11 +14,12 @@ namespace UnityEngine.Purchasing.Extension
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum FakeStoreUIMode { Default, StandardUser, DeveloperUser }
+	public enum ProductType { NonConsumable }
+	public enum FakeStoreUIMode { StandardUser }
 	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-	public enum PurchaseProcessingResult { Complete, Pending }
+	/// <summary>Why a purchase did not happen: the stand-in never takes a payment.</summary>
+	public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
+	public enum PurchaseProcessingResult { Complete }
 
 	/// <summary>A product's identifiers in particular stores.</summary>
 	[Serializable]

@@ -22,7 +22,7 @@ namespace UnityEngine.SocialPlatforms
 
 	public class LocalPlayer : ILocalUser
 	{
-		public string userName = "Local Player";
+		const string userName = "Local Player";
 		public bool authenticated { get; internal set; }
 		public void Authenticate(Action<bool> callback)
 		{
@@ -68,6 +68,19 @@ namespace UnityEngine
 			s_localUser.authenticated = false;
 			Console.WriteLine("Social: " + s_localUser + " signed out");
 		}
+
+		/// <summary>The platform that serves the calls above, once one is activated.</summary>
+		internal static GooglePlayGames.PlayGamesPlatform Active;
+	}
+
+	public static partial class Host
+	{
+		static partial void ResetSocial()
+		{
+			((LocalPlayer)Social.localUser).authenticated = false;
+			Social.Progress.Clear();
+			Social.Active = null;
+		}
 	}
 }
 
@@ -77,8 +90,12 @@ namespace GooglePlayGames
 	{
 		static PlayGamesPlatform s_instance;
 		public static PlayGamesPlatform Instance { get { return s_instance ?? (s_instance = new PlayGamesPlatform()); } }
-		public static bool Activated { get; private set; }
-		public static PlayGamesPlatform Activate() { Activated = true; return Instance; }
+		public static PlayGamesPlatform Activate()
+		{
+			UnityEngine.Social.Active = Instance;
+			Console.WriteLine("Social: Google Play Games is the active platform");
+			return Instance;
+		}
 		public void SignOut() { UnityEngine.Social.SignOut(); }
 	}
 }

@@ -65,6 +65,12 @@ namespace GardeVik.Platform
     public void RestoreTransactions(Action<bool> callback)
     {
       if(!StoreInitialized) return;
+      m_AppleExtensions.RestoreTransactions(result =>
+        {
+          OnTransactionsRestored(result);
+          callback(result);
+        }
+      );
     }
 
     //  
