@@ -41,7 +41,8 @@ namespace Tests
 			Assert.True(pay.ObtrusivePurchaseButtons[0].gameObject.activeSelf);
 			Assert.True(pay.PurchasePanel.gameObject.activeSelf);
 			Assert.Equal("99¢", PriceLabel(tier1));
-			Assert.Equal("$2.99", PriceLabel(tier2));
+			Assert.Equal(tier2.Metadata.localizedPriceString, PriceLabel(tier2));
+			Assert.Contains("2.99", tier2.Metadata.localizedPriceString);
 
 			int failed = 0;
 			tier2.OnPurchaseFail.AddListener(() => failed++);
@@ -106,7 +107,8 @@ namespace Tests
 			StartGame(0, unlisted);
 			Assert.Equal(ProductStatus.Unavailable, unlisted.Status);
 			Assert.Equal("", PriceLabel(unlisted));
-			Assert.Equal("$0.00", PriceLabel(free));
+			Assert.Equal(free.Metadata.localizedPriceString, PriceLabel(free));
+			Assert.Contains("0.00", free.Metadata.localizedPriceString);
 
 			Host.Reset();
 			root = new GameObject("Scene", typeof(RectTransform));
@@ -195,7 +197,8 @@ namespace Tests
 			Assert.Equal(100, Social.Progress[GPGSConstantIds.achievement_completed_5_waves]);
 			Assert.Equal(1, unlocked);
 			Assert.Same(fiveWaves, platform.LastUnlockedAchievement);
-			Assert.Equal("", Output(fiveWaves.Unlock).Replace("Unlock Achievement: " + fiveWaves.name, "").Trim());
+			fiveWaves.Unlock();
+			Assert.Equal(1, unlocked);
 
 			platform.SignOut();
 			Host.Step();

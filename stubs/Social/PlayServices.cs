@@ -2,7 +2,7 @@
 // need to compile, as nothing calls them.
 namespace GooglePlayGames.BasicApi
 {
-	public enum CommonStatusCodes { Success = 0 }
+	public enum CommonStatusCodes { }
 	public class PlayerStats { }
 }
 
