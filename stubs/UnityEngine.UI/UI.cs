@@ -11,17 +11,33 @@ namespace UnityEngine.UI
 	public class Graphic : MonoBehaviour
 	{
 		Color m_color = Color.white;
-		Color m_tint = Color.white;
+		Color m_tint = Color.white, m_tintFrom = Color.white;
+		float m_fadeStart, m_fadeDuration;
+		bool m_fadeUnscaled;
 
 		public virtual Color color { get { return m_color; } set { m_color = value; } }
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
-		/// <summary>The tint a CrossFadeColor has reached: at once, as the frame loop does not animate it.</summary>
-		public Color canvasRenderColor { get { return m_color * m_tint; } }
+		/// <summary>The colour shown: the colour times the tint a CrossFadeColor has reached so far.</summary>
+		public Color canvasRenderColor { get { return m_color * CurrentTint; } }
 		public Color crossFadeTarget { get { return m_tint; } }
 
+		Color CurrentTint
+		{
+			get
+			{
+				float now = m_fadeUnscaled ? Time.realtimeSinceStartup : Time.time;
+				return m_fadeDuration > 0 ? Color.Lerp(m_tintFrom, m_tint, (now - m_fadeStart) / m_fadeDuration) : m_tint;
+			}
+		}
+
+		/// <summary>Fades the tint from where it is to the target over the duration, at once for zero.</summary>
 		public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
 		{
-			m_tint = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, m_tint.a);
+			m_tintFrom = CurrentTint;
+			m_tint = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, m_tintFrom.a);
+			m_fadeUnscaled = ignoreTimeScale;
+			m_fadeStart = ignoreTimeScale ? Time.realtimeSinceStartup : Time.time;
+			m_fadeDuration = duration;
 		}
 	}
 
@@ -35,7 +51,8 @@ namespace UnityEngine.UI
 		public FillMethod fillMethod;
 		public int fillOrigin;
 		public bool fillClockwise = true;
-		public float fillAmount = 1;
+		float m_fillAmount = 1;
+		public float fillAmount { get { return m_fillAmount; } set { m_fillAmount = Mathf.Clamp01(value); } }
 	}
 
 	public class Text : Graphic
@@ -74,7 +91,11 @@ namespace UnityEngine.UI
 		bool m_interactable = true;
 		bool m_pressed;
 
-		public bool interactable { get { return m_interactable; } set { m_interactable = value; Refresh(false); } }
+		public bool interactable
+		{
+			get { return m_interactable; }
+			set { if (m_interactable == value) return; m_interactable = value; DoStateTransition(currentSelectionState, false); }
+		}
 
 		protected SelectionState currentSelectionState
 		{
@@ -93,7 +114,7 @@ namespace UnityEngine.UI
 
 		protected virtual void DoStateTransition(SelectionState state, bool instant)
 		{
-			if (transition != Transition.ColorTint || targetGraphic == null) return;
+			if (!gameObject.activeInHierarchy || transition != Transition.ColorTint || targetGraphic == null) return;
 			Color c;
 			switch (state)
 			{

@@ -78,10 +78,17 @@ namespace UnityEngine
 	/// <summary>Stand-in for the Android device's Java classes: UnityPlayer's current activity, which moves its task to the back.</summary>
 	public class AndroidJavaObject : IDisposable
 	{
-		public static bool TaskMovedToBack { get; internal set; }
+		internal const string ActivityClass = "com.unity3d.player.UnityPlayerActivity";
+
+		/// <summary>Kept once the activity moves its task to the back; the host clears it when the user brings the app back.</summary>
+		public static bool TaskMovedToBack { get; set; }
+
+		internal readonly string m_className;
+		internal AndroidJavaObject(string className) { m_className = className; }
+
 		public T Call<T>(string methodName, params object[] args)
 		{
-			if (methodName == "moveTaskToBack")
+			if (m_className == ActivityClass && methodName == "moveTaskToBack")
 			{
 				TaskMovedToBack = true;
 				Console.WriteLine("Android: the task moves to the back");
@@ -94,11 +101,12 @@ namespace UnityEngine
 
 	public class AndroidJavaClass : AndroidJavaObject
 	{
-		readonly string m_className;
-		public AndroidJavaClass(string className) { m_className = className; }
+		public AndroidJavaClass(string className) : base(className) { }
+
 		public T GetStatic<T>(string fieldName) where T : class
 		{
-			return m_className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity" ? (T)(object)new AndroidJavaObject() : null;
+			bool activity = m_className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity";
+			return activity ? (T)(object)new AndroidJavaObject(ActivityClass) : null;
 		}
 	}
 }

@@ -35,7 +35,7 @@ namespace GardeVik.Animation
 
             bool atagIsEmpty = string.IsNullOrEmpty(tag);
 
-            var animations = transform.GetComponentsInChildren<AnimateBase>();
+            var animations = transform.GetComponentsInChildren<AnimateBase>(true);
             foreach (var animation in animations)
             {
                 if (atagIsEmpty || animation.CompareTag(tag)) // if there is no tag or the tag matches
