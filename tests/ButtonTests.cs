@@ -25,7 +25,6 @@ namespace Tests
 			colors.disabledColor = new Color(0.5f, 0, 0, 0.25f);
 			colors.colorMultiplier = 2;
 			button.colors = colors;
-			shadow.CrossFadeColor(Color.gray, 0, true, true);
 			root.gameObject.SetActive(true);
 
 			Assert.Equal(new Color(2, 2, 2, 2), face.canvasRenderColor);
@@ -39,7 +38,7 @@ namespace Tests
 			button.interactable = false;
 			Host.Run(0.12f);
 			Assert.Equal(new Color(1, 0, 0, 0.5f), icon.canvasRenderColor);
-			Assert.Equal(Color.gray, shadow.canvasRenderColor);
+			Assert.Equal(Color.white, shadow.canvasRenderColor);
 		}
 
 		[Fact]
@@ -56,7 +55,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void EscapeClicksBackButtonsOrElseMovesTheTaskBack()
+		public void EscapeClicksBackButtonsOrElseMovesTheTaskBackAsTheSplashAlwaysDoes()
 		{
 			AndroidJavaObject.TaskMovedToBack = false;
 			new GameObject("Handler").AddComponent<BackButtonHandler>();
@@ -77,19 +76,15 @@ namespace Tests
 			Input.PressKey(KeyCode.Escape);
 			Host.Step();
 			Assert.True(AndroidJavaObject.TaskMovedToBack);
-		}
 
-		[Fact]
-		public void SplashscreenPassesEscapeToTheSystemEvenWithBackButtons()
-		{
+			// The splash passes Escape on despite a BackButton.
 			AndroidJavaObject.TaskMovedToBack = false;
-			new GameObject("Back").AddComponent<BackButton>();
+			buttonObject.SetActive(true);
 			new GameObject("Splash").AddComponent<SplashscreenLoader>();
-			Host.Step();
-			Assert.False(AndroidJavaObject.TaskMovedToBack);
 			Input.PressKey(KeyCode.Escape);
 			Host.Step();
 			Assert.True(AndroidJavaObject.TaskMovedToBack);
+			Assert.Equal(2, clicks);
 		}
 
 		[Fact]

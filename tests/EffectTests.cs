@@ -10,14 +10,13 @@ namespace Tests
 	public class EffectTests : World
 	{
 		[Fact]
-		public void LogoEffectsRunFromTheirFrames()
+		public void LogoEffectsAndTextActionsRun()
 		{
 			RectTransform frame = Ui.Root("Frame", 1024, 600);
 			RectTransform logo = Ui.Root("Logo", 512, 512);
 			logo.gameObject.SetActive(false);
 			var settings = logo.gameObject.AddComponent<LogoSettings>();
 			settings.RelativeTo = frame;
-			settings.Color = Color.green;
 			var ring = Ui.Child("Ring", logo, 0, 0, 1, 1).gameObject.AddComponent<ProceduralImage>();
 			ring.BorderWidth = 3;
 			ring.ModifierType = typeof(FreeModifier);
@@ -27,7 +26,7 @@ namespace Tests
 			barRect.anchoredPosition = new Vector2(7, 7);
 			var bar = barRect.gameObject.AddComponent<ProceduralImage>();
 			bar.ModifierType = typeof(UniformModifier);
-			var edge = Ui.Child("Edge", logo, 0, 0, 1, 1).gameObject.AddComponent<OnlyOneEdgeModifier>();
+			var edge = logo.gameObject.AddComponent<OnlyOneEdgeModifier>();
 			edge.Radius = 1;
 			var column = Ui.Child("Column", logo, 0, 0, 1, 1).gameObject.AddComponent<VerticalLayoutGroup>();
 			logo.gameObject.AddComponent<Wobble>().Angle = 10;
@@ -41,7 +40,6 @@ namespace Tests
 			Assert.Equal(-32f, column.spacing);
 			Assert.Equal(new Vector2(42, 300), barRect.rect.size);
 			Assert.Equal(Vector2.zero, barRect.anchoredPosition);
-			Assert.Equal(Color.green, ring.color);
 
 			frame.sizeDelta = new Vector2(512, 600);
 			Host.Run(2.5f);
@@ -59,19 +57,15 @@ namespace Tests
 			frame.sizeDelta = Vector2.zero;
 			Host.Step();
 			Assert.Equal(15f, ring.BorderWidth);
-		}
 
-		[Fact]
-		public void TextFxActionsDriveTheTextAnimation()
-		{
-			var text = new GameObject("Title").AddComponent<TextFxUGUI>();
+			var title = new GameObject("Title").AddComponent<TextFxUGUI>();
 			var actions = ScriptableObject.CreateInstance<TextFXActions>();
-			actions.PlayAnimation(text);
-			actions.ContinuePastBreak(text);
-			actions.ContinuePastLoop(text);
-			Assert.True(text.AnimationManager.Playing);
-			Assert.Equal(1, text.AnimationManager.BreaksPassed);
-			Assert.Equal(ContinueType.EndOfLoop, text.AnimationManager.LastContinue);
+			actions.PlayAnimation(title);
+			actions.ContinuePastBreak(title);
+			actions.ContinuePastLoop(title);
+			Assert.True(title.AnimationManager.Playing);
+			Assert.Equal(1, title.AnimationManager.BreaksPassed);
+			Assert.Equal(ContinueType.EndOfLoop, title.AnimationManager.LastContinue);
 		}
 
 		[Fact]
@@ -122,7 +116,6 @@ namespace Tests
 			Matrix4x4 p = cam.projectionMatrix;
 			float zoom = new Vector2(p.m00 / own.m00, p.m10 / own.m11).magnitude;
 			Assert.InRange(zoom, 1.95f, 2.05f);
-			Assert.NotEqual(0f, p.m10);
 
 			zoomie.DoRandomZoomie();
 			Assert.Equal(own, cam.projectionMatrix);

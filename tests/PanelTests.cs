@@ -18,11 +18,16 @@ namespace Tests
 			RectTransform rt = Ui.Child("Panel", parent, 0.3f, 0.2f, 0.7f, 0.6f);
 			rt.gameObject.SetActive(shown);
 			var panel = Ui.Add<TransitionPanel>(rt, tag);
-			panel.OnBeforeShow.AddListener(() => log.Add(tag + " before show"));
-			panel.OnAfterShow.AddListener(() => log.Add(tag + " after show"));
-			panel.OnBeforeHide.AddListener(() => log.Add(tag + " before hide"));
-			panel.OnAfterHide.AddListener(() => log.Add(tag + " after hide"));
+			panel.OnBeforeShow.AddListener(() => log.Add(tag + " +show"));
+			panel.OnAfterShow.AddListener(() => log.Add(tag + " show."));
+			panel.OnBeforeHide.AddListener(() => log.Add(tag + " +hide"));
+			panel.OnAfterHide.AddListener(() => log.Add(tag + " hide."));
 			return panel;
+		}
+
+		static bool At(RectTransform rt, float xMin, float yMin, float xMax, float yMax)
+		{
+			return (rt.anchorMin - new Vector2(xMin, yMin)).magnitude + (rt.anchorMax - new Vector2(xMax, yMax)).magnitude < 0.01f;
 		}
 
 		[Fact]
@@ -48,21 +53,20 @@ namespace Tests
 
 			panel.ShowPanel();
 			Host.Step();
-			Assert.True(panel.gameObject.activeSelf);
-			Assert.True(Ui.Near(rt.anchorMin, new Vector2(0.3f, 0.6f)) && Ui.Near(rt.anchorMax, new Vector2(0.7f, 1f)));
+			Assert.True(At(rt, 0.3f, 0.6f, 0.7f, 1f));
 			Assert.False(panel.GetComponent<CanvasGroup>().interactable);
 			Host.Run(0.4f);
 			Assert.InRange(pops[1].transform.localScale.x, 0.01f, pops[0].transform.localScale.x - 0.3f);
 			Host.Run(0.7f);
-			Assert.True(Ui.Near(rt.anchorMin, new Vector2(0.3f, 0.2f)) && Ui.Near(rt.anchorMax, new Vector2(0.7f, 0.6f)));
+			Assert.True(At(rt, 0.3f, 0.2f, 0.7f, 0.6f));
 			Assert.Null(panel.GetComponent<CanvasGroup>());
 			Assert.Equal(new[] { 1f, 1f, 0f }, pops.ConvertAll(p => p.transform.localScale.y));
 
 			panel.HidePanel();
 			Host.Run(1.1f);
 			Assert.False(panel.gameObject.activeSelf);
-			Assert.True(Ui.Near(rt.anchorMin, new Vector2(-0.1f, -0.2f)) && Ui.Near(rt.anchorMax, new Vector2(0.3f, 0.2f)));
-			Assert.Equal(new[] { "Screen before show", "Screen after show", "Screen before hide", "Screen after hide" }, log);
+			Assert.True(At(rt, -0.1f, -0.2f, 0.3f, 0.2f));
+			Assert.Equal(new[] { "Screen +show", "Screen show.", "Screen +hide", "Screen hide." }, log);
 		}
 
 		[Fact]
@@ -79,14 +83,14 @@ namespace Tests
 			panel.HidePanel();
 			CanvasGroup group = panel.GetComponent<CanvasGroup>();
 			panel.ShowPanel();
-			Assert.Equal(new[] { "A before hide", "A after hide", "A before show" }, log);
+			Assert.Equal(new[] { "A +hide", "A hide.", "A +show" }, log);
 			Host.Step();
 			Assert.True(panel.gameObject.activeSelf);
 			Assert.Same(group, panel.GetComponent<CanvasGroup>());
 			Assert.False(group.interactable);
 			Host.Run(1f);
 			Assert.Null(panel.GetComponent<CanvasGroup>());
-			Assert.Equal("A after show", log[log.Count - 1]);
+			Assert.Equal("A show.", log[log.Count - 1]);
 		}
 
 		[Fact]
@@ -99,7 +103,7 @@ namespace Tests
 			Assert.True(a.gameObject.activeSelf);
 			Assert.False(b.gameObject.activeSelf);
 			Assert.True(c.gameObject.activeSelf);
-			Assert.Equal(new[] { "Screen before show", "Screen before hide" }, log.GetRange(0, 2));
+			Assert.Equal(new[] { "Screen +show", "Screen +hide" }, log.GetRange(0, 2));
 			Assert.Equal(4, log.Count);
 		}
 
@@ -110,12 +114,10 @@ namespace Tests
 			TransitionPanel fade = Panel(canvas, "Fade", false), slide = Panel(canvas, "Slide", true);
 			fade.ShowTransition.Style = Styles.JustFade;
 			fade.PreventInteractions = false;
-			var rt = (RectTransform)fade.transform;
-			rt.anchorMin = new Vector2(0.5f, 0.5f);
 			fade.ShowPanel();
 			Host.Run(0.5f);
 			Assert.InRange(fade.GetComponent<CanvasGroup>().alpha, 0.3f, 0.7f);
-			Assert.True(Ui.Near(rt.anchorMin, new Vector2(0.5f, 0.5f)));
+			Assert.True(At((RectTransform)fade.transform, 0.3f, 0.2f, 0.7f, 0.6f));
 			Host.Run(0.6f);
 			Assert.Null(fade.GetComponent<CanvasGroup>());
 

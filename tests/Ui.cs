@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Tests
@@ -29,7 +28,5 @@ namespace Tests
 			on.gameObject.tag = tag;
 			return on.gameObject.AddComponent<T>();
 		}
-
-		public static bool Near(Vector2 a, Vector2 b) { return (a - b).magnitude < 0.01f; }
 	}
 }
