@@ -25,6 +25,8 @@ namespace Example
 		/// <summary>Lists the two scenes, as the build settings do.</summary>
 		public static void Register()
 		{
+			Splash = null;
+			Game = null;
 			SceneManager.AddToBuildSettings(() => Splash = new SplashScene());
 			SceneManager.AddToBuildSettings(() => Game = new GameScene());
 		}
