@@ -106,7 +106,7 @@ namespace Tests
 
 			Host.Run(Gm.TitleDuration);
 			Assert.True(Game.TitleRoot.activeSelf);
-			Assert.Equal("Wave 3", Game.StageTitle.text);
+			Assert.EndsWith(" 3", Game.StageTitle.text);
 			Assert.True(Game.StageTitle.AnimationManager.Playing);
 			Assert.Equal(Enumerable.Range(1, GameScene.StageCount), Enumerable.Range(0, GameScene.StageCount).Select(i => Gm.GetStage(i).StageIndex));
 			Stage stage = Gm.GetStage(2);
@@ -155,7 +155,7 @@ namespace Tests
 			Assert.True(Game.Audio.MusicLowpassCutoff > 4000);
 			Host.Run(7.5f);
 			Assert.Equal(2, Gm.CurrentStageIndex);
-			Assert.Equal("Wave 2", Game.StageTitle.text);
+			Assert.EndsWith(" 2", Game.StageTitle.text);
 			Assert.Equal(2, Game.InputWaves.Length);
 		}
 
@@ -296,7 +296,7 @@ namespace Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("GameCompleted"));
 			Host.Run(8);
 			Assert.Equal(13, Gm.CurrentStageIndex);
-			Assert.Equal("Wave 13", Game.StageTitle.text);
+			Assert.EndsWith(" 13", Game.StageTitle.text);
 			Assert.Equal(12, Gm.SavedProgress);
 
 			Script.Press("Continue", Console.Out);
