@@ -83,7 +83,7 @@ namespace GardeVik
         {
             foreach (ObjectEntry<T> entry in ObjectEntries)
             {
-                if (IsMatch(entry, filter))
+                if (entry.Collection == null && IsMatch(entry, filter))
                 {
                     return entry;
                 }
@@ -177,7 +177,7 @@ namespace GardeVik
                 }
 
                 cumulative += entry.Chance;
-                if (cumulative >= random)
+                if (cumulative > random)
                 {
                     return RandomPrefabEntry(entry, filter, ForceChildren || forceSomething);
                 }

@@ -1,5 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Text.RegularExpressions;
 
 namespace GardeVik
 {
@@ -121,14 +123,57 @@ namespace GardeVik
 				Strings[key].Value = value;
 			}
 
+			// A line per entry: a type letter (b, i, f, s), the key and the value, split by tabs.
 			public string Serialize()
 			{
-				return string.Empty;
+				var text = new System.Text.StringBuilder();
+				foreach (var e in Bools) text.Append("b\t" + Escape(e.Key) + "\t" + (e.Value.Value ? "1" : "0") + "\n");
+				foreach (var e in Ints) text.Append("i\t" + Escape(e.Key) + "\t" + e.Value.Value.ToString(CultureInfo.InvariantCulture) + "\n");
+				foreach (var e in Floats) text.Append("f\t" + Escape(e.Key) + "\t" + e.Value.Value.ToString("R", CultureInfo.InvariantCulture) + "\n");
+				foreach (var e in Strings) text.Append("s\t" + Escape(e.Key) + "\t" + Escape(e.Value.Value) + "\n");
+				return text.ToString();
 			}
 
 			public bool Deserialize(string data)
 			{
-				return false;
+				if (data == null)
+					return false;
+
+				var read = new State();
+				foreach (string line in data.Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries))
+				{
+					string[] part = line.Split('\t');
+					int i;
+					float f;
+					if (part.Length != 3)
+						return false;
+					if (part[0] == "b" && (part[2] == "0" || part[2] == "1"))
+						read.SetBool(Unescape(part[1]), part[2] == "1");
+					else if (part[0] == "i" && int.TryParse(part[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out i))
+						read.SetInt(Unescape(part[1]), i);
+					else if (part[0] == "f" && float.TryParse(part[2], NumberStyles.Float, CultureInfo.InvariantCulture, out f))
+						read.SetFloat(Unescape(part[1]), f);
+					else if (part[0] == "s")
+						read.SetString(Unescape(part[1]), Unescape(part[2]));
+					else
+						return false;
+				}
+
+				Bools = read.Bools;
+				Ints = read.Ints;
+				Floats = read.Floats;
+				Strings = read.Strings;
+				return true;
+			}
+
+			static string Escape(string s)
+			{
+				return (s ?? "").Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
+			}
+
+			static string Unescape(string s)
+			{
+				return Regex.Replace(s, @"\\(.)", m => m.Groups[1].Value == "t" ? "\t" : m.Groups[1].Value == "n" ? "\n" : m.Groups[1].Value == "r" ? "\r" : m.Groups[1].Value);
 			}
 		}
 	}

@@ -27,7 +27,7 @@ namespace GardeVik
             }
             set
             {
-                if (value != currentValue)
+                if (value != Value)
                 {
                     currentValue = value;
                     PlayerPrefs.SetInt(key, value ? 1 : 0);

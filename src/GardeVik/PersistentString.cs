@@ -27,7 +27,7 @@ namespace GardeVik
             }
             set
             {
-                if (value != currentValue)
+                if (value != Value)
                 {
                     currentValue = value;
                     PlayerPrefs.SetString(key, value);

@@ -74,7 +74,7 @@ namespace GardeVik
 				{
 					callback();
 				}
-				else if (counter >= afterFrameCount)
+				else if (counter > afterFrameCount)
 				{
 					t._InternalCompleteNow();
 				}

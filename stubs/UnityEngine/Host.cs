@@ -239,8 +239,7 @@ namespace UnityEngine
 			{
 				foreach (Transform child in go.transform.m_children.ToArray())
 					DestroyNow(child.gameObject);
-				foreach (Component c in go.m_components.ToArray().Reverse())
-					DestroyComponent(c);
+				DestroyComponents(go.m_components.ToArray().Reverse().ToArray());
 				go.m_activeState = false;
 				go.m_destroyed = true;
 				if (go.transform.m_parent != null) go.transform.m_parent.m_children.Remove(go.transform);
@@ -251,22 +250,31 @@ namespace UnityEngine
 			if (comp is Transform) return;
 			if (comp != null)
 			{
-				DestroyComponent(comp);
+				DestroyComponents(new[] { comp });
 				comp.gameObject.m_components.Remove(comp);
 				return;
 			}
 			obj.m_destroyed = true;
 		}
 
-		static void DestroyComponent(Component c)
+		// As the player does, the components of an object all get OnDisable, then all OnDestroy, and
+		// only then are they gone: in OnDestroy the other components of the object are still there.
+		static void DestroyComponents(Component[] components)
 		{
-			if (c.m_destroyed) return;
-			Deactivate(c);
-			var b = c as Behaviour;
-			if (b != null && b.m_awoken) SendMessage(b, "OnDestroy");
-			c.m_destroyed = true;
-			s_coroutines.RemoveAll(r => r.m_owner == c);
-			s_invokes.RemoveAll(i => i.Owner == c);
+			components = components.Where(c => !c.m_destroyed).ToArray();
+			foreach (Component c in components)
+				Deactivate(c);
+			foreach (Component c in components)
+			{
+				var b = c as Behaviour;
+				if (b != null && b.m_awoken) SendMessage(b, "OnDestroy");
+			}
+			foreach (Component c in components)
+			{
+				c.m_destroyed = true;
+				s_coroutines.RemoveAll(r => r.m_owner == c);
+				s_invokes.RemoveAll(i => i.Owner == c);
+			}
 		}
 
 		//==============================================================================================

@@ -309,6 +309,7 @@ namespace GardeVik.Data
 		bool reportingChange;
 		public void SetValue(DataType val)
 		{
+			LoadIfNeeded();
 			var oldVal = _value;
 			_value = FilterValue(val);
 			
@@ -359,6 +360,7 @@ namespace GardeVik.Data
 
 		public virtual void OnDestroy()
 		{
+			LoadIfNeeded();
 			SaveIfNeeded();
 		}
 	}

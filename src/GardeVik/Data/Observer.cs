@@ -20,7 +20,7 @@ namespace GardeVik.Data
             }
         }
 
-        void Destroy()
+        void OnDestroy()
         {
             if (DataSource != null)
             {
