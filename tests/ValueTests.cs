@@ -87,11 +87,14 @@ namespace Tests
 		{
 			PlayerPrefs.SetInt("On", 1);
 			PlayerPrefs.SetInt("Count", 3);
+			PlayerPrefs.SetString("Name", "Ada");
 			var on = new PersistentBool("On");
 			var count = new PersistentInt("Count");
+			var name = new PersistentString("Name");
 			on.Value = false;
 			count.Value = 0;
-			Assert.Equal(new object[] { false, 0, 0, 0 }, new object[] { on.Value, count.Value, PlayerPrefs.GetInt("On"), PlayerPrefs.GetInt("Count") });
+			name.Value = "";
+			Assert.Equal(new object[] { false, 0, "", 0, 0, "" }, new object[] { on.Value, count.Value, name.Value, PlayerPrefs.GetInt("On"), PlayerPrefs.GetInt("Count"), PlayerPrefs.GetString("Name") });
 		}
 
 		[Fact]
