@@ -102,6 +102,8 @@ namespace Example
 					o.WriteLine("  answer error " + N(gm.CurrentAnswerError) + ", match " + N(stage.CurrentAnswer.Difference(stage.CorrectAnswer, true)) + " (tolerance " + N(gm.PuzzleErrorTollerance) + ")");
 			}
 			o.WriteLine("panels: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<TransitionPanel>().Select(p => p.name)));
+			if (game.PriceLabels[0].gameObject.activeInHierarchy)
+				o.WriteLine("  prices: " + string.Join(", ", game.PriceLabels.Select(l => l.transform.parent.name + " " + l.text)));
 			o.WriteLine("playing: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying)
 				.Select(s => s.name + " (" + s.clip.name + " at " + N(s.time) + " s, volume " + N(s.volume) + ")")));
 			o.WriteLine("mixer: MusicLowpassCutoff " + N(game.Audio.MusicLowpassCutoff) + ", MusicVolume " + N(game.Audio.MusicVolume) + ", SoundEffectVolume " + N(game.Audio.SoundEffectVolume));
