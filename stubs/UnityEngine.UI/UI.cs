@@ -19,7 +19,6 @@ namespace UnityEngine.UI
 		public RectTransform rectTransform { get { return (RectTransform)transform; } }
 		/// <summary>The colour shown: the colour times the tint a CrossFadeColor has reached so far.</summary>
 		public Color canvasRenderColor { get { return m_color * CurrentTint; } }
-		public Color crossFadeTarget { get { return m_tint; } }
 
 		Color CurrentTint
 		{
@@ -255,7 +254,6 @@ namespace UnityEngine
 	{
 		public float alpha = 1;
 		public bool interactable = true;
-		public bool blocksRaycasts = true;
 	}
 
 	public static partial class Host

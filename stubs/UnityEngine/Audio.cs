@@ -18,7 +18,6 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1;
 		public bool loop;
-		public bool playOnAwake;
 		public Audio.AudioMixerGroup outputAudioMixerGroup;
 		public float time;
 		public bool isPlaying { get; private set; }

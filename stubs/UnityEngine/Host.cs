@@ -217,7 +217,7 @@ namespace UnityEngine
 			var b = c as Behaviour;
 			if (b == null || !b.m_enabledState) return;
 			b.m_enabledState = false;
-			if (!b.gameObject.m_activeState && b is MonoBehaviour) StopCoroutines((MonoBehaviour)b, r => true);
+			if (!b.gameObject.m_activeState && b is MonoBehaviour) StopCoroutines((MonoBehaviour)b);
 			SendMessage(b, "OnDisable");
 		}
 
@@ -290,10 +290,10 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+		static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine co in s_coroutines.ToArray())
-				if (co.m_owner == owner && which(co))
+				if (co.m_owner == owner)
 				{
 					co.m_done = true;
 					s_coroutines.Remove(co);

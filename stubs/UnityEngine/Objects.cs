@@ -19,7 +19,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return m_name; } set { m_name = value; } }
 		public virtual HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return m_id; }
 
 		public static bool operator ==(Object a, Object b)
 		{
@@ -202,13 +201,10 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-		public void StopCoroutine(Coroutine routine) { Host.StopCoroutines(this, c => c == routine); }
-		public void StopAllCoroutines() { Host.StopCoroutines(this, c => true); }
 		public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, 0); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke() { Host.CancelInvokes(this, null); }
 		public void CancelInvoke(string methodName) { Host.CancelInvokes(this, methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction { }

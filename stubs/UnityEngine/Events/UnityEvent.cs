@@ -15,8 +15,6 @@ namespace UnityEngine.Events
 	{
 		internal List<Delegate> m_listeners = new List<Delegate>();
 
-		public void RemoveAllListeners() { m_listeners.Clear(); }
-
 		protected void InvokeAll(params object[] args)
 		{
 			foreach (Delegate d in m_listeners.ToArray())
