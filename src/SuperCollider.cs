@@ -70,7 +70,7 @@ public static class SuperCollider
         pos = to - origin;
         pos.Normalize();
         pos *= collider.radius * collider.transform.localScale.x;
-        pos += collider.transform.position;
+        pos += origin;
 
         return pos;
     }
@@ -117,17 +117,18 @@ public static class SuperCollider
         Vector3 capsuleBot = -dir * length * 0.5f + collider.center;//Line Cap 2
 
         Vector3 localised = tr.InverseTransformPoint(to);
+        float along = localised.y - collider.center.y; // measured from the capsule's centre
         Vector3 nearPoint = Vector3.zero;
         Vector3 checkPoint = Vector3.zero;
-        if (localised.y < length * 0.5f && localised.y > -length * 0.5f)
+        if (along < length * 0.5f && along > -length * 0.5f)
         {
-            checkPoint = (dir * localised.y + collider.center);
+            checkPoint = (dir * along + collider.center);
         }
-        else if (localised.y > length * 0.5f)
+        else if (along > length * 0.5f)
         {
             checkPoint = capsuleTop;
         }
-        else if (localised.y < -length * 0.5f)
+        else if (along < -length * 0.5f)
         {
             checkPoint = capsuleBot;
         }

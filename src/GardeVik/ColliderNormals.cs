@@ -12,6 +12,7 @@ namespace GardeVik
 			ray.origin -= ray.direction * 0.1f;
 
 			RaycastHit	hit = default( RaycastHit );
+			collider.Raycast( ray, out hit, float.PositiveInfinity );
 
             return hit.normal;
 		}

@@ -341,8 +341,6 @@ namespace UnityEngine
 	{
 		public Vector3 point;
 		public Vector3 normal;
-		public float distance;
-		public Collider collider;
 	}
 
 	public struct LayerMask
@@ -353,7 +351,7 @@ namespace UnityEngine
 
 		/// <summary>The layers the project settings name, by number.</summary>
 		static readonly string[] s_layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-		public static int NameToLayer(string layerName) { return Array.IndexOf(s_layers, layerName); }
+		public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(s_layers, layerName); }
 	}
 
 	public static class Mathf

@@ -63,6 +63,7 @@ namespace UnityEngine
 		readonly Dictionary<int, object> m_values = new Dictionary<int, object>();
 		internal void Set(int id, object value) { m_values[id] = value; }
 		internal T Get<T>(int id) { object v; return m_values.TryGetValue(id, out v) ? (T)v : default(T); }
+		internal void CopyFrom(ShaderValues other) { foreach (var p in other.m_values) m_values[p.Key] = p.Value; }
 	}
 
 	public class Material : Object
@@ -90,6 +91,14 @@ namespace UnityEngine
 		public float GetFloat(int id) { return m_values.Get<float>(id); }
 		public Color GetColor(int id) { return m_values.Get<Color>(id); }
 		public Vector4 GetVector(int id) { return m_values.Get<Vector4>(id); }
+		/// <summary>Renderers and draws keep the values as they are when the block is handed over.</summary>
+		internal static MaterialPropertyBlock Copy(MaterialPropertyBlock b)
+		{
+			if (b == null) return null;
+			var copy = new MaterialPropertyBlock();
+			copy.m_values.CopyFrom(b.m_values);
+			return copy;
+		}
 	}
 
 	public class Sprite : Object { }
@@ -101,8 +110,7 @@ namespace UnityEngine
 		public Material sharedMaterial;
 		public int sortingOrder;
 		internal MaterialPropertyBlock m_block;
-		public void SetPropertyBlock(MaterialPropertyBlock properties) { m_block = properties; }
-		public void GetPropertyBlock(MaterialPropertyBlock dest) { }
+		public void SetPropertyBlock(MaterialPropertyBlock properties) { m_block = MaterialPropertyBlock.Copy(properties); }
 		public MaterialPropertyBlock propertyBlock { get { return m_block; } }
 	}
 
@@ -138,7 +146,7 @@ namespace UnityEngine
 		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer) { DrawMesh(mesh, matrix, material, layer, null, 0, null); }
 		public static void DrawMesh(Mesh mesh, Matrix4x4 matrix, Material material, int layer, Camera camera, int submeshIndex, MaterialPropertyBlock properties)
 		{
-			Drawn.Add(new DrawCall { mesh = mesh, matrix = matrix, material = material, layer = layer, properties = properties });
+			Drawn.Add(new DrawCall { mesh = mesh, matrix = matrix, material = material, layer = layer, properties = MaterialPropertyBlock.Copy(properties) });
 		}
 
 		public static void Blit(RenderTexture source, RenderTexture dest) { }
@@ -221,6 +229,12 @@ namespace UnityEngine
 		{
 			foreach (Component c in go.m_components.ToArray())
 				if (c is Behaviour && ((Behaviour)c).m_enabledState) SendMessage(c, message, args);
+		}
+
+		static partial void ResetRendering()
+		{
+			Graphics.Drawn.Clear();
+			Graphics.LastFrame.Clear();
 		}
 
 		static partial void RenderCameras()
