@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics, plainly: box, sphere and capsule colliders with their world bounds,
-// raycasts against one collider and sphere overlaps; a Rigidbody that keeps what is set on it.
-// Nothing is simulated.
+// raycasts against one collider and sphere overlaps; a Rigidbody that keeps what is set on it; an
+// Animator that keeps the state it cross-fades to. Nothing is simulated.
 using System;
 using System.Collections.Generic;
 
@@ -223,40 +223,5 @@ namespace UnityEngine
 	{
 		public string CurrentState { get; private set; }
 		public void CrossFade(string stateName, float transitionDuration) { CurrentState = stateName; }
-	}
-
-	/// <summary>Stand-in for the Android device's Java classes: UnityPlayer's current activity, which moves its task to the back.</summary>
-	public class AndroidJavaObject : IDisposable
-	{
-		internal const string ActivityClass = "com.unity3d.player.UnityPlayerActivity";
-
-		/// <summary>Kept once the activity moves its task to the back; the host clears it when the user brings the app back.</summary>
-		public static bool TaskMovedToBack { get; set; }
-
-		internal readonly string m_className;
-		internal AndroidJavaObject(string className) { m_className = className; }
-
-		public T Call<T>(string methodName, params object[] args)
-		{
-			if (m_className == ActivityClass && methodName == "moveTaskToBack")
-			{
-				TaskMovedToBack = true;
-				Console.WriteLine("Android: the task moves to the back");
-				return (T)(object)true;
-			}
-			return default(T);
-		}
-		public void Dispose() { }
-	}
-
-	public class AndroidJavaClass : AndroidJavaObject
-	{
-		public AndroidJavaClass(string className) : base(className) { }
-
-		public T GetStatic<T>(string fieldName) where T : class
-		{
-			bool activity = m_className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity";
-			return activity ? (T)(object)new AndroidJavaObject(ActivityClass) : null;
-		}
 	}
 }
