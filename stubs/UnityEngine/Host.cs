@@ -353,9 +353,9 @@ namespace UnityEngine
 			s_invokes.Add(new Invocation { Owner = owner, Method = method, Next = Time.time + time, Rate = rate });
 		}
 
-		internal static void CancelInvokes(MonoBehaviour owner, string method)
+		internal static void CancelInvokes(MonoBehaviour owner)
 		{
-			s_invokes.RemoveAll(i => i.Owner == owner && (method == null || i.Method == method));
+			s_invokes.RemoveAll(i => i.Owner == owner);
 		}
 
 		static void RunInvokes()

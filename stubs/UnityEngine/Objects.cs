@@ -201,10 +201,8 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-		public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time, 0); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Host.CancelInvokes(this, null); }
-		public void CancelInvoke(string methodName) { Host.CancelInvokes(this, methodName); }
+		public void CancelInvoke() { Host.CancelInvokes(this); }
 	}
 
 	public class YieldInstruction { }
