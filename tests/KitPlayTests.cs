@@ -10,11 +10,6 @@ namespace Tests
 	/// <summary>J20-J22: mounts, sensors and colliders, body actions.</summary>
 	public class KitPlayTests : World
 	{
-		static void Near(Vector3 expected, Vector3 actual)
-		{
-			Assert.True((expected - actual).magnitude < 1e-3f, string.Format("{0:F4},{1:F4},{2:F4} != {3:F4},{4:F4},{5:F4}", expected.x, expected.y, expected.z, actual.x, actual.y, actual.z));
-		}
-
 		static Mount NewMount(string name, GameObject root, Vector3 position, float turn)
 		{
 			var mount = new GameObject(name).AddComponent<Mount>();

@@ -11,11 +11,6 @@ namespace Tests
 	/// <summary>J23: pixel rendering, frames run by the frame loop.</summary>
 	public class PixelRenderingTests : World
 	{
-		static void Near(Vector3 expected, Vector3 actual)
-		{
-			Assert.True((expected - actual).magnitude < 1e-4f, string.Format("{0:F5},{1:F5},{2:F5} != {3:F5},{4:F5},{5:F5}", expected.x, expected.y, expected.z, actual.x, actual.y, actual.z));
-		}
-
 		/// <summary>Calls back from Update, as a game's script draws each frame.</summary>
 		class Drawer : MonoBehaviour
 		{

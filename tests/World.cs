@@ -19,6 +19,11 @@ namespace Tests
 			Host.Reset();
 		}
 
+		protected static void Near(Vector3 expected, Vector3 actual)
+		{
+			Assert.True((expected - actual).magnitude < 1e-4f, string.Format("{0:F5},{1:F5},{2:F5} != {3:F5},{4:F5},{5:F5}", expected.x, expected.y, expected.z, actual.x, actual.y, actual.z));
+		}
+
 		public void Dispose()
 		{
 			Host.Reset();
