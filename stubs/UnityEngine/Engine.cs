@@ -145,7 +145,7 @@ namespace UnityEngine
 	{
 		static Dictionary<string, string> s_values;
 
-		public static string FilePath
+		static string FilePath
 		{
 			get
 			{
@@ -181,14 +181,11 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static int GetInt(string key, int defaultValue = 0) { string v; int i; return Values.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : defaultValue; }
-		public static float GetFloat(string key, float defaultValue = 0) { string v; float f; return Values.TryGetValue(key, out v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { string v; return Values.TryGetValue(key, out v) ? v : defaultValue; }
 		public static void SetInt(string key, int value) { Set(key, value.ToString(CultureInfo.InvariantCulture)); }
-		public static void SetFloat(string key, float value) { Set(key, value.ToString("R", CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
-		public static void Save()
+		static void Save()
 		{
 			string path = FilePath;
 			Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));

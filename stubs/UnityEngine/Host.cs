@@ -158,7 +158,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls the message on the object if its class has it; an exception is logged, as the player does.</summary>
-		public static void SendMessage(Object target, string message, params object[] args)
+		internal static void SendMessage(Object target, string message, params object[] args)
 		{
 			MethodInfo m = FindMethod(target.GetType(), message, args.Length);
 			if (m == null) return;

@@ -17,14 +17,14 @@ namespace UnityEngine
 
 		public Bounds bounds;
 		public MeshTopology topology { get; private set; }
-		public bool isDynamic { get; private set; }
 		public int vertexCount { get { return m_vertices.Count; } }
 		public Vector3[] vertices { get { return m_vertices.ToArray(); } set { m_vertices.Clear(); m_vertices.AddRange(value); } }
 		public Color[] colors { get { return m_colors.ToArray(); } }
 		public int[] GetIndices(int submesh) { return (int[])m_indices.Clone(); }
 
 		public void Clear() { m_vertices.Clear(); m_colors.Clear(); m_indices = new int[0]; }
-		public void MarkDynamic() { isDynamic = true; }
+		/// <summary>A hint to the renderer that the mesh changes often; nothing is drawn here.</summary>
+		public void MarkDynamic() { }
 		public void SetVertices(List<Vector3> inVertices) { m_vertices.Clear(); m_vertices.AddRange(inVertices); }
 		public void SetColors(List<Color> inColors) { m_colors.Clear(); m_colors.AddRange(inColors); }
 		public void SetIndices(int[] indices, MeshTopology topology, int submesh)
@@ -58,7 +58,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>Values by property id, as Material and MaterialPropertyBlock keep them.</summary>
-	public class ShaderValues
+	class ShaderValues
 	{
 		readonly Dictionary<int, object> m_values = new Dictionary<int, object>();
 		internal void Set(int id, object value) { m_values[id] = value; }
@@ -69,17 +69,10 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly ShaderValues m_values = new ShaderValues();
-		public Shader shader;
-		public Material(Shader shader) { this.shader = shader; }
+		public Material(Shader shader) { }
 		public void SetFloat(string name, float value) { m_values.Set(Shader.PropertyToID(name), value); }
-		public void SetFloat(int id, float value) { m_values.Set(id, value); }
 		public float GetFloat(string name) { return m_values.Get<float>(Shader.PropertyToID(name)); }
 		public void SetColor(string name, Color value) { m_values.Set(Shader.PropertyToID(name), value); }
-		public void SetColor(int id, Color value) { m_values.Set(id, value); }
-		public Color GetColor(string name) { return m_values.Get<Color>(Shader.PropertyToID(name)); }
-		public void SetVector(string name, Vector4 value) { m_values.Set(Shader.PropertyToID(name), value); }
-		public void SetVector(int id, Vector4 value) { m_values.Set(id, value); }
-		public Vector4 GetVector(string name) { return m_values.Get<Vector4>(Shader.PropertyToID(name)); }
 	}
 
 	public sealed class MaterialPropertyBlock
@@ -139,7 +132,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>What the current frame has drawn so far; emptied as each frame starts.</summary>
-		public static readonly List<DrawCall> Drawn = new List<DrawCall>();
+		internal static readonly List<DrawCall> Drawn = new List<DrawCall>();
 		/// <summary>What the last finished frame drew.</summary>
 		public static readonly List<DrawCall> LastFrame = new List<DrawCall>();
 
