@@ -76,18 +76,48 @@ namespace Tests
 			Assert.Same(axe, belt.Holding);
 			Near(belt.transform.position, axe.Handle.transform.position);
 			Assert.Equal(new[] { sword, axe }, inventory.EquippedItems);
+		}
 
-			inventory.Store(axe);
-			Assert.Equal(new[] { axe }, inventory.Items);
-			Assert.False(axe.IsMounted);
-			Assert.False(axe.gameObject.activeInHierarchy);
+		[Fact]
+		public void StoringTakesAnItemOffItsMountAndItemsMountFromTheirOwnSide()
+		{
+			var player = new GameObject("Player");
+			player.SetActive(false);
+			Mount back = NewMount("Back", player, new Vector3(0, 1, -1), 0);
+			Mount belt = NewMount("Belt", player, new Vector3(0, -1, 0), 0);
+			Item sword = NewItem("Sword", back.transform);
+			var inventory = player.AddComponent<Inventory>();
+			inventory.TrackedMounts = new[] { back, belt };
+			int backHolds = 0, beltHolds = 0, unmounted = 0;
+			back.OnHold += m => backHolds++;
+			belt.OnHold += m => beltHolds++;
+			sword.OnUnmounted.AddListener(() => unmounted++);
+			player.SetActive(true);
+			Host.Step();
+			Assert.Equal(1, backHolds);
 
-			inventory.Equip(axe, hand);
+			inventory.Store(sword);
+			Assert.Null(back.Holding);
+			Assert.Null(sword.MountedTo);
+			Assert.Equal(1, unmounted);
+			Assert.Empty(inventory.EquippedItems);
+			Assert.Equal(new[] { sword }, inventory.Items);
+			Assert.False(sword.gameObject.activeInHierarchy);
+
+			// Back on the same mount, which now lets it go
+			inventory.Equip(sword, back);
 			Assert.Empty(inventory.Items);
-			Assert.True(axe.gameObject.activeInHierarchy);
-			Assert.Same(axe, hand.Holding);
-			Assert.Null(belt.Holding);
-			Assert.Equal(new[] { axe }, inventory.EquippedItems);
+			Assert.True(sword.gameObject.activeInHierarchy);
+			Assert.Same(sword, back.Holding);
+			Near(back.transform.position, sword.Handle.transform.position);
+			Assert.Equal(2, backHolds);
+			Assert.Equal(new[] { sword }, inventory.EquippedItems);
+
+			Item dagger = NewItem("Dagger", null);
+			dagger.MountedTo = belt;
+			Assert.Same(dagger, belt.Holding);
+			Assert.Equal(1, beltHolds);
+			Assert.Equal(new[] { sword, dagger }, inventory.EquippedItems);
 		}
 
 		static T Placed<T>(string name, Vector3 position, params System.Type[] colliders) where T : Component

@@ -41,10 +41,10 @@ namespace GardeVik
                         holding.MountedTo.Holding = null;
 
                     holding.MountedTo = this;
-
-                    if (OnHold != null)
-                        OnHold(holding);
                 }
+
+                if (holding != null && OnHold != null)
+                    OnHold(holding);
             }
         }
 

@@ -57,6 +57,7 @@ namespace GardeVik
 
         public void Unmount()
         {
+            MountedTo = null;
             IsMounted = false;
         }
     }

@@ -13,7 +13,8 @@ namespace Polyglot
 
 		protected override void UpdateAlignment(Text component, LanguageDirection direction)
 		{
-			// Keeps the row (upper, middle, lower) and moves to that row's right or left anchor.
+			// Keeps the row (upper, middle, lower) and moves a left or right anchor to the reading side; centred stays.
+			if ((int)component.alignment % 3 == 1) return;
 			int row = (int)component.alignment / 3;
 			component.alignment = (TextAnchor)(row * 3 + (direction == LanguageDirection.RightToLeft ? 2 : 0));
 		}
