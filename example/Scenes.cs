@@ -443,7 +443,7 @@ namespace Example
 			Root.SetActive(true);
 
 			// The stages, generated as the editor did, children of the generator.
-			Generator.GenerateStages(0, StageCount);
+			Generator.GenerateStages(1, StageCount);
 		}
 
 		static AudioClipAsset Song(string name, float seconds)

@@ -225,6 +225,11 @@ namespace Tests
 			float phase = hiddenWaves[0].Phase;
 			Host.Step();
 			Assert.NotEqual(phase, hiddenWaves[0].Phase);
+
+			// Regenerating a range rebuilds each stage in it, the first one too; a prefab without a Stage builds none.
+			gen.GenerateStages(3, 5);
+			Assert.Equal(Enumerable.Range(1, 12).Select(i => "Wave " + i), gen.GetComponentsInChildren<Stage>(true).Where(s => s.StageIndex <= 12).Select(s => s.name));
+			Assert.Null(gen.GenerateStage(21, new GameObject("Plain"), gen.StageColorPalette(20)));
 		}
 
 		[Fact]

@@ -136,6 +136,20 @@ namespace Tests
 			GV.SetLanguage(SystemLanguage.Spanish);
 			Assert.Equal("Jugar", play.text);
 			Assert.Equal("Jugar: Galsafen - Puzles de ondas ()", line.text);
+
+			// Back in English from a language with its own file, the text left untranslated in English is English again.
+			GV.CurrentLanguage = new GV.Language(new[] { new GV.Entry("MENU_LABEL_PLAY", "Go") }) { SystemLanguage = SystemLanguage.French };
+			GV.OnLanguageChanged();
+			Assert.Equal("Go", authored.text);
+			GV.SetLanguage(SystemLanguage.English);
+			Assert.Equal("Play", authored.text);
+
+			// Destroyed components no longer follow the language.
+			UnityEngine.Object.Destroy(root);
+			Host.Step();
+			GV.SetLanguage(SystemLanguage.Spanish);
+			Assert.Equal("Play", play.text);
+			Assert.Equal("Play: Galsafen - Wave Puzzles ()", line.text);
 		}
 
 		[Fact]

@@ -118,7 +118,7 @@ namespace Galsafen
         {
             // While busy, a drag is ended instead of being passed on to the children.
             if(IsBusy) {
-                EndDrag(0);
+                EndDrag();
             }
             else {
                 foreach (Waveform waveform in Waveforms)

@@ -13,6 +13,7 @@ namespace Galsafen
         public StringEvent OnLocalize;
         public string Key = string.Empty;
         public bool TranslateEnglish = true;
+        private bool localized;
 
         void Start() {
             // Applied once right away and again on every language change.
@@ -20,9 +21,14 @@ namespace Galsafen
             ApplyLanguage();
         }
 
+        void OnDestroy() {
+            Localization.OnLanguageChanged -= ApplyLanguage;
+        }
+
         void ApplyLanguage() {
-            // When TranslateEnglish is false, English leaves the authored text unchanged.
-            if(Localization.CurrentLanguage.SystemLanguage == SystemLanguage.English && TranslateEnglish == false) {
+            // When TranslateEnglish is false, English leaves the authored text unchanged until
+            // another language has replaced it.
+            if(Localization.CurrentLanguage.SystemLanguage == SystemLanguage.English && TranslateEnglish == false && !localized) {
                 return;
             }
 
@@ -30,6 +36,7 @@ namespace Galsafen
             if(OnLocalize != null) {
                 OnLocalize.Invoke(translated);
             }
+            localized = true;
         }
     }
 }

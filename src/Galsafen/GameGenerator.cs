@@ -112,10 +112,10 @@ namespace Galsafen
         {
             ClearStages(stageStart, stageEnd);
 
-            for (int i = stageStart; i <= stageEnd; ++i)
+            for (int i = stageStart - 1; i < stageEnd; ++i)
             {
-                // Style, palette and wave count come from i, but the stage is numbered i + 1 and
-                // is built only if that number is in range.
+                // Style, palette and wave count come from index i, and the stage is numbered i + 1,
+                // so the numbers stageStart to stageEnd are built.
                 GenerateStageIfInRange(stageStart, stageEnd, i + 1, StagePrefab(i), StageColorPalette(i), StageWaveformCount(i));
             }
 
@@ -146,7 +146,7 @@ namespace Galsafen
                 stage.ColorPalette = colorPalette;
             }
 
-            StageGenerator generator = stage.GetComponent<StageGenerator>();
+            StageGenerator generator = stageObj.GetComponent<StageGenerator>();
 
             if (generator != null)
             {

@@ -12,6 +12,7 @@ namespace Galsafen
 		public bool TranslateEnglish = true;
 		[Multiline]
 		public string TranslateText;
+		private bool localized;
 
 
 		private Text AttachedText
@@ -29,10 +30,15 @@ namespace Galsafen
 			ApplyLanguage();
 		}
 
+		void OnDestroy()
+		{
+			Localization.OnLanguageChanged -= ApplyLanguage;
+		}
+
 
 		private void ApplyLanguage()
 		{
-			if (Localization.CurrentLanguage.SystemLanguage == SystemLanguage.English && !TranslateEnglish)
+			if (Localization.CurrentLanguage.SystemLanguage == SystemLanguage.English && !TranslateEnglish && !localized)
 				return;
 
 			if (string.IsNullOrEmpty(TranslateText))
@@ -44,6 +50,7 @@ namespace Galsafen
 				key = key.Substring(1, key.Length - 2);
 				return Localization.Translate(key, string.Empty);
 			});
+			localized = true;
 		}
 	}
 }

@@ -40,6 +40,7 @@ namespace Galsafen
 				if( buffers[i]!=null )
 					Destroy(buffers[i]);
 			}
+			meshOK = false;
 		}
 		
 		public void SetVertexCount( int count )
@@ -192,6 +193,7 @@ namespace Galsafen
 				triIndex += 6;
 			}
 			
+			m.Clear();
 			m.SetVertices(vertices);
 			m.SetColors(colors);
 			updateColors = false;
@@ -296,6 +298,7 @@ namespace Galsafen
 				triIndex += 6;
 			}
 			
+			m.Clear();
 			m.SetVertices(vertices);
 			m.SetColors(colors);
 			updateColors = false;

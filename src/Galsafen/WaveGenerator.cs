@@ -29,7 +29,7 @@ namespace Galsafen
 
 		public override void OnDisable()
 		{
-			EndDrag();
+			base.OnDisable();
 			this.Frequency = initialFrequency;
 			this.Phase = initialPhase;
 			Style = null;

@@ -468,9 +468,10 @@ namespace Galsafen
 			OnDrag(delta);
 			lastDragPosition = screenPos;
 		}
-		public void EndDrag(int fingerID = 0)
+		// Without a finger, ends the drag whichever finger holds it.
+		public void EndDrag(int fingerID = -1)
 		{
-			if (fingerID != dragFingerID)
+			if (fingerID >= 0 && fingerID != dragFingerID)
 			{
 				return;
 			}
