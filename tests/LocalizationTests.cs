@@ -14,8 +14,8 @@ namespace Tests
 	{
 		public LocalizationTests()
 		{
-			// GardeVik's language and its subscribers are static: start each test in English with none but an empty one.
-			GV.OnLanguageChanged = () => { };
+			// GardeVik's language and its subscribers are static: start each test in English with none.
+			GV.OnLanguageChanged = null;
 			GV.SetLanguage(SystemLanguage.English);
 		}
 

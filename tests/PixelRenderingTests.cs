@@ -122,6 +122,10 @@ namespace Tests
 			Host.Step();
 			Assert.Equal(new Vector3(3, 0, 0), links3.vertices[0]);
 			Assert.Equal(3, mesh.vertexCount);
+			// A link gone: no line joins the two left
+			UnityEngine.Object.DestroyImmediate(links[1].gameObject);
+			Host.Step();
+			Assert.Empty(links3.GetIndices(0));
 		}
 
 		[Fact]
@@ -159,6 +163,12 @@ namespace Tests
 			Assert.True(pool[0].gameObject.activeSelf);
 			Assert.False(pool[1].gameObject.activeSelf);
 			Assert.Equal(2, helper.transform.childCount);
+
+			// The next scene's helper draws once this one is gone
+			UnityEngine.Object.DestroyImmediate(helper.gameObject);
+			var next = new GameObject("Sprites").AddComponent<SpriteHelper>();
+			Host.Step();
+			Assert.Single(next.GetComponentsInChildren<SpriteRenderer>());
 		}
 
 		[Fact]
@@ -186,6 +196,11 @@ namespace Tests
 			// A fifth of a pixel one way on odd frames, the other way on even ones; reset after rendering
 			Assert.Equal(new[] { 0.2f * pixel, -0.2f * pixel }, views.Views.Select(v => v.m03).ToArray(), new FloatNear());
 			Assert.Equal(0f, cam.worldToCameraMatrix.m03);
+
+			// An angle on a step, read back a hair below it, stays on that step
+			ship.rotation = Quaternion.Euler(0, 0, 90);
+			Host.Step();
+			Assert.Equal(90, hull.transform.eulerAngles.z, 3);
 		}
 
 		class FloatNear : IEqualityComparer<float>

@@ -40,6 +40,11 @@ namespace Tests
 			f.Value = 0;
 			f.SkipAnimation();
 			Assert.True(f.Value == 0 && !f.IsAnimating);
+			// A curve of its own: a quarter of the way in a straight line
+			var linear = new SmoothFloat(1, AnimationCurve.Linear(0, 0, 1, 1));
+			linear.Value = 8;
+			for (int i = 0; i < 15; i++) { Host.Step(); linear.Value.ToString(); }
+			Assert.Equal(2, linear.Value, 3);
 
 			PlayerPrefs.SetInt("On", 1);
 			var on = new PersistentBool("On");

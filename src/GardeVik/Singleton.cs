@@ -102,7 +102,7 @@ namespace GardeVik
 			}
 		}
 
-		private void OnDestroy()
+		protected virtual void OnDestroy()
 		{
 			_instantiated = false;
 		}

@@ -13,7 +13,7 @@ namespace GardeVik
 			Duration = duration;
 			Curve = curve;
 			this.onComplete = onComplete;
-			Curve = AnimationCurve.EaseInOut(0, 0, 1, 1);
+			if (curve == null) Curve = AnimationCurve.EaseInOut(0, 0, 1, 1);
 		}
 
 		private bool isAnimating = false;
@@ -30,7 +30,7 @@ namespace GardeVik
 			isAnimating = true;
 			timer = 0f;
 			animationProgress = 0f;
-			lastFrameTime = Time.realtimeSinceStartup;
+			lastFrameTime = Time.frameCount;
 		}
 
 		public void SkipAnimation()
@@ -56,7 +56,7 @@ namespace GardeVik
 			if (!isAnimating)
 				return;
 
-			float timeNow = Time.realtimeSinceStartup;
+			float timeNow = Time.frameCount;
 			if (timeNow != lastFrameTime)
 			{
 				timer += isRealtime ? Time.unscaledDeltaTime : Time.deltaTime;

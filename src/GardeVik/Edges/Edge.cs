@@ -36,7 +36,7 @@ namespace GardeVik.Edges
             // Special 'line' collider
             if (extents.y == 0f && extents.z == 0f)
             {
-                // Half the length: a size.x of 4 clamps local X to -2..2.
+                // Half the length: a size.x of 4 clamps local X to center.x - 2..center.x + 2.
                 float hSize = extents.x / 2f;
                 Vector3 center = collider.center;
                 // Find closest X point in colliders local space
@@ -44,7 +44,7 @@ namespace GardeVik.Edges
                 // Snapping Y and Z to the center keeps the result on the line.
                 localSpacePoint.y = center.y;
                 localSpacePoint.z = center.z;
-                localSpacePoint.x = Mathf.Clamp(localSpacePoint.x, -hSize, hSize);
+                localSpacePoint.x = Mathf.Clamp(localSpacePoint.x, center.x - hSize, center.x + hSize);
                 // Transform back to world space
                 closestPoint = collider.transform.TransformPoint(localSpacePoint);
             }

@@ -194,7 +194,7 @@ namespace GardeVik.Localization
             {
                 Polyglot.Localization.Instance.SelectedLanguage = Polyglot.Language.English;
             }
-            OnLanguageChanged.Invoke();   // Needed for non-ui translations
+            if (OnLanguageChanged != null) OnLanguageChanged.Invoke();   // Needed for non-ui translations
         }
 
         /// <summary>

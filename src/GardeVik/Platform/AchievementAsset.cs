@@ -17,10 +17,10 @@ namespace GardeVik.Platform
     public void Unlock(Action<bool> callback)
     {
       Debug.Log("Unlock Achievement: " + name);
-      if(wasUnlocked) return;
+      if(wasUnlocked) { if(callback != null) callback(true); return; }
       var id = PlatformID;
 
-      if(string.IsNullOrEmpty(id)) return;
+      if(string.IsNullOrEmpty(id)) { if(callback != null) callback(false); return; }
 
       PlatformManager.ExecuteCodeWhenLoggedIn(() =>
         {

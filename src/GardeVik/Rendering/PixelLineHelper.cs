@@ -40,8 +40,9 @@ namespace GardeVik.Rendering
 			}
 		}
 
-		void OnDestroy()
+		protected override void OnDestroy()
 		{
+			base.OnDestroy();
 			if (quadMesh != null)
 			{
 				Object.DestroyImmediate(quadMesh);

@@ -39,6 +39,14 @@ namespace GardeVik.Rendering
 		{
 		}
 
+		void OnDestroy()
+		{
+			if (pixelMesh.SharedMesh != null)
+			{
+				Object.DestroyImmediate(pixelMesh.SharedMesh);
+			}
+		}
+
 		void LateUpdate()
 		{
 			if (pixelMesh.IsValid == false || IsDynamic == true)

@@ -71,6 +71,8 @@ namespace GardeVik.Rendering
 				}
 			}
 
+			// Rebuilt each time, as listed transforms may have gone or changed since the last one.
+			indices = null;
 			BuildIndexBuffer();
 
 			pixelMesh.SetVertices(points);

@@ -20,9 +20,10 @@ namespace GardeVik.Rendering
 			{
 				transform.localEulerAngles = Vector3.zero;
 				var euler   = transform.eulerAngles;
-				euler.x = Mathf.Floor(euler.x / AngleStep) * AngleStep;
-				euler.y = Mathf.Floor(euler.y / AngleStep) * AngleStep;
-				euler.z = Mathf.Floor(euler.z / AngleStep) * AngleStep;
+				// A thousandth of a step keeps an angle read back just below its step on that step.
+				euler.x = Mathf.Floor(euler.x / AngleStep + 0.001f) * AngleStep;
+				euler.y = Mathf.Floor(euler.y / AngleStep + 0.001f) * AngleStep;
+				euler.z = Mathf.Floor(euler.z / AngleStep + 0.001f) * AngleStep;
 				transform.eulerAngles = euler;
 			}
 

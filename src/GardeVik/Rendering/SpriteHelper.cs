@@ -27,8 +27,9 @@ namespace GardeVik.Rendering
 			}
 		}
 
-		void OnDestroy()
+		protected override void OnDestroy()
 		{
+			base.OnDestroy();
 			foreach (var sr in spriteRenderers)
 			{
 				DestroyImmediate(sr.gameObject);

@@ -137,6 +137,7 @@ namespace GardeVik.Splashscreens
         /// </summary>
         public void PlayAnimation()
         {
+            if (animationStarted) return;
             animationStarted = true;
             // Timing counts from level-load time. With a stinger, the start is moved back by the
             // clip's play position so the reveal stays in step with the audio.
