@@ -93,5 +93,6 @@ public class Magic : MonoBehaviour
 		
 		foreach( var circle in circles )
 			Destroy( circle.gameObject );
+		circles.Clear();
 	}
 }

@@ -112,12 +112,12 @@ public static class SuperCollider
 
         // Clamp Capsule to a radius limit, this will give us a line to test against
         float length = collider.height - collider.radius * 2;
-        Vector3 dir = Vector3.up;
+        Vector3 dir = collider.direction == 0 ? Vector3.right : collider.direction == 2 ? Vector3.forward : Vector3.up;
         Vector3 capsuleTop = dir * length * 0.5f + collider.center; //Line Cap 1
         Vector3 capsuleBot = -dir * length * 0.5f + collider.center;//Line Cap 2
 
         Vector3 localised = tr.InverseTransformPoint(to);
-        float along = localised.y - collider.center.y; // measured from the capsule's centre
+        float along = Vector3.Dot(localised - collider.center, dir); // measured from the capsule's centre
         Vector3 nearPoint = Vector3.zero;
         Vector3 checkPoint = Vector3.zero;
         if (along < length * 0.5f && along > -length * 0.5f)

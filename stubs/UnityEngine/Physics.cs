@@ -141,12 +141,15 @@ namespace UnityEngine
 		public Vector3 center;
 		public float radius = 0.5f;
 		public float height = 2;
+		/// <summary>The capsule's axis: 0 X, 1 Y, 2 Z.</summary>
+		public int direction = 1;
 
 		void Segment(out Vector3 a, out Vector3 b, out float r)
 		{
 			Vector3 s = transform.lossyScale, c = transform.TransformPoint(center);
-			r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.z));
-			Vector3 half = transform.up * Math.Max(height * 0.5f * Math.Abs(s.y) - r, 0);
+			r = radius * Math.Max(Math.Abs(s[(direction + 1) % 3]), Math.Abs(s[(direction + 2) % 3]));
+			Vector3 axis = direction == 0 ? transform.right : direction == 2 ? transform.forward : transform.up;
+			Vector3 half = axis * Math.Max(height * 0.5f * Math.Abs(s[direction]) - r, 0);
 			a = c - half;
 			b = c + half;
 		}
