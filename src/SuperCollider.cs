@@ -108,7 +108,6 @@ public static class SuperCollider
     public static Vector3 ClosestPointOnSurface(this CapsuleCollider collider, Vector3 to)
     {
         Transform tr = collider.transform;
-        Vector3 pos;
 
         // Clamp Capsule to a radius limit, this will give us a line to test against
         float length = collider.height - collider.radius * 2;

@@ -53,16 +53,15 @@ namespace Galsafen
 			if( count<1 )
 				return new float[0];
 			
-			int intCount = count;
 			float[] results = new float[count];
 			
 			float range = maxValue-minValue;
-			float space = range / intCount;
+			float space = range / count;
 			float actualPadding = Mathf.Max(0, space-padding);
 			
 			var ordered = new List<float>();
 			float offset = UnityEngine.Random.value*padding;
-			for( int i = 0; i<intCount; i++ )
+			for( int i = 0; i<count; i++ )
 			{
 				float valueCenter = minValue + offset + (i*space);
 				ordered.Add(valueCenter);

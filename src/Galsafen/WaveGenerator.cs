@@ -157,8 +157,7 @@ namespace Galsafen
 		}
 		public override float SampleWave(float progress)
 		{
-			float output = this.WaveShape != null ? this.WaveShape.Evaluate(progress * Frequency + Phase) * 2f - 1f : 0f;
-			return output;
+			return this.WaveShape != null ? this.WaveShape.Evaluate(progress * Frequency + Phase) * 2f - 1f : 0f;
 		}
 
 		public override void OnDrag(Vector2 deltaScreen)

@@ -20,7 +20,7 @@ namespace GardeVik
             {
                 if (!valueLoaded)
                 {
-                    currentValue = PlayerPrefs.GetInt(key, currentValue ? 1 : 0) != 0 ? true : false;
+                    currentValue = PlayerPrefs.GetInt(key, currentValue ? 1 : 0) != 0;
                     valueLoaded = true;
                 }
                 return currentValue;

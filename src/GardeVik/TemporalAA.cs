@@ -47,7 +47,7 @@ namespace GardeVik
 			if (!fastEnough) return;
 
 			// Calculate jitter amounts
-			float jitterValue = (float)((Time.frameCount % 2) * 2 - 1);
+			float jitterValue = (Time.frameCount % 2) * 2 - 1;
 
 			// Calculate camera projection offset
 			// Generates jitter across different screen aspect ratios - horizontal contribution will always drastically exceed vertical on bilinear upscaling

@@ -252,8 +252,7 @@ namespace GardeVik
 
 			Elapsed += deltaTime;
 
-			var curProg = Progress;
-			IsComplete = curProg >= 1;
+			IsComplete = Progress >= 1;
 
 			Callback(this);
 

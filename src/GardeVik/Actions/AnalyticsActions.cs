@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 using UnityEngine.Analytics;
 
 namespace GardeVik.Actions
@@ -11,7 +10,7 @@ namespace GardeVik.Actions
         {
             if (!string.IsNullOrEmpty(customEventName))
             {
-                Analytics.CustomEvent(customEventName, (IDictionary<string, object>)null);
+                Analytics.CustomEvent(customEventName, null);
             }
         }
     }

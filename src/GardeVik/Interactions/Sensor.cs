@@ -20,7 +20,7 @@ namespace GardeVik.Interactions
         [System.NonSerialized] public List<BaseClass> Touching = new List<BaseClass>();
 
         // Local cache
-        Collider[] overalappedColliders = new Collider[(int)32];
+        Collider[] overalappedColliders = new Collider[32];
 
         // Find closest class of any type implementing BaseClass
         public BaseClass FindClosest()
@@ -47,7 +47,7 @@ namespace GardeVik.Interactions
             float closestDistSqr = 99999f;
             SubClass closest = null;
             // Find closest sensor
-            for (int i = (int)Touching.Count - 1; i >= 0; --i)
+            for (int i = Touching.Count - 1; i >= 0; --i)
             {
                 BaseClass sensor = Touching[i];
                 SubClass ss = sensor as SubClass;

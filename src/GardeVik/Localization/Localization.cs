@@ -121,8 +121,7 @@ namespace GardeVik.Localization
                 BuildMap();
                 if (mapping.ContainsKey(key))
                 {
-                    var entry = mapping[key];
-                    return entry;
+                    return mapping[key];
                 }
                 // A missing key gives an empty string, which the static Translate treats as not
                 // found.

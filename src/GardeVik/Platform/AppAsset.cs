@@ -71,7 +71,6 @@ namespace GardeVik.Platform
           }
         );
 
-      var actStore = GetStore(store);
       _ShowDetails(store);
     }
   }

@@ -6,12 +6,12 @@ namespace GardeVik.Rendering
 	{
 		public static float PixelPhysicalSizeX(this Camera self )
 		{
-			return (self.orthographicSize * 2f * self.aspect) / (float)self.pixelWidth;
+			return (self.orthographicSize * 2f * self.aspect) / self.pixelWidth;
 		}
 
 		public static float PixelPhysicalSizeY( this Camera Self )
 		{
-			return (Self.orthographicSize * 2f) / (float)Self.pixelHeight;
+			return (Self.orthographicSize * 2f) / Self.pixelHeight;
 		}
 	}
 }

@@ -21,7 +21,7 @@ namespace GardeVik.Rendering
 
 		public override Vector3 GetPoint(int index)
 		{
-			var angle = (float)index / (float)VertexCount * Mathf.PI * 2.0f;
+			var angle = (float)index / VertexCount * Mathf.PI * 2.0f;
 			var local = new Vector3(Mathf.Sin(angle), 0.0f, Mathf.Cos(angle));
 				local.x *= Radius;
 				local.z *= Radius * RatioZ;
