@@ -80,7 +80,7 @@ public class GalsafenAudioManager : Singleton<GalsafenAudioManager>
 
 	void Update()
 	{
-		if (MusicAudio != null && MusicAudio.isPlaying && MusicAudio.time > (MusicAudio.clip.length * 1 - FadeTime))
+		if (MusicAudio != null && MusicAudio.isPlaying && MusicAudio.time > (MusicAudio.clip.length * PlaysPerSong - FadeTime))
 		{
 			if (Songs != null && Songs.Length > 1) // Don't transition songs over and over if we're only running one song
 				NextSong();
