@@ -293,11 +293,11 @@ namespace Galsafen
 			{
 				IsTransitioning = !t.IsComplete;
 
-				float oT = fadeOutTime > 0.0f ? Mathf.InverseLerp(0.0f, fadeOutTime, t.Elapsed) : 1.0f;
-				float nT = Mathf.InverseLerp(t.Duration - fadeInTime, t.Duration, t.Elapsed);
+				float fadeOutProgress = fadeOutTime > 0.0f ? Mathf.InverseLerp(0.0f, fadeOutTime, t.Elapsed) : 1.0f;
+				float fadeInProgress = Mathf.InverseLerp(t.Duration - fadeInTime, t.Duration, t.Elapsed);
 
-				TitleRoot.gameObject.SetActive((oT - nT) > 0.01f);
-				StagesRoot.gameObject.SetActive((nT) > 0.01f);
+				TitleRoot.gameObject.SetActive((fadeOutProgress - fadeInProgress) > 0.01f);
+				StagesRoot.gameObject.SetActive((fadeInProgress) > 0.01f);
 
 				if (previousStage != null)
 				{

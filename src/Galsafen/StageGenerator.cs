@@ -144,16 +144,16 @@ namespace Galsafen
 					var inputGo = new GameObject( "Input Wave", typeof(RectTransform) );
 					inputGo.transform.SetParent( waveformGo.transform, false );
 					ConfigureRectTransform( inputGo );
-					WaveGenerator renderer = inputGo.AddComponent<WaveGenerator>();
+					WaveGenerator inputWave = inputGo.AddComponent<WaveGenerator>();
 					
-					renderer.CorrectState = correctState;
-					renderer.StyleType = StageStyle.LineTypes.Input;
-					renderer.Editable = true;
-					renderer.WaveShape = waveShape;
-					renderer.Frequency = frequency;
-					renderer.Phase = 0;
+					inputWave.CorrectState = correctState;
+					inputWave.StyleType = StageStyle.LineTypes.Input;
+					inputWave.Editable = true;
+					inputWave.WaveShape = waveShape;
+					inputWave.Frequency = frequency;
+					inputWave.Phase = 0;
 					
-					waveforms.Add(renderer);
+					waveforms.Add(inputWave);
 				}
 				else
 				{

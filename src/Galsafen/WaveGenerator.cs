@@ -91,7 +91,7 @@ namespace Galsafen
 					toFrequency = CorrectState.Frequency,
 					toPhase = CorrectState.Phase;
 
-				float frequencyDelta = Mathf.DeltaAngle(fromPhase * 360, toPhase * 360) / 360f;
+				float phaseDelta = Mathf.DeltaAngle(fromPhase * 360, toPhase * 360) / 360f;
 
 				Color fromColor = Style.Color;
 
@@ -99,7 +99,7 @@ namespace Galsafen
 				{
 					float easedProgress = GalsafenGameManager.Instance.CorrectWaveformCurve.Evaluate(Mathf.Clamp01((_t.Elapsed - delay) / duration));
 					Frequency = Mathf.Lerp(fromFrequency, toFrequency, easedProgress);
-					Phase = fromPhase + frequencyDelta * easedProgress;
+					Phase = fromPhase + phaseDelta * easedProgress;
 					if (useGreyscale)
 					{
 						LineStyle s = this.Style;
@@ -145,9 +145,9 @@ namespace Galsafen
 				float step = dif / (pointCount - 1);
 				for (int i = pointCount - 1; i >= 0; i--)
 				{
-					float aa = startProgress + i * step;
+					float progress = startProgress + i * step;
 
-					buffer[i] = (this.WaveShape.Evaluate(aa * Frequency + Phase) * 2f - 1f);                    
+					buffer[i] = (this.WaveShape.Evaluate(progress * Frequency + Phase) * 2f - 1f);                    
 				}
 			}
 			else
@@ -169,9 +169,9 @@ namespace Galsafen
 			}
 
 			float position = GalsafenGameManager.IsPortrait ? (deltaScreen.x / RectTransform.rect.width) : deltaScreen.y / RectTransform.rect.height;
-			float dim = (position * Frequency) / ParentCanvas.scaleFactor;
+			float phaseShift = (position * Frequency) / ParentCanvas.scaleFactor;
 
-			Phase = Mathf.Repeat(Phase - dim, 1);
+			Phase = Mathf.Repeat(Phase - phaseShift, 1);
 		}
 		#endregion
 	}

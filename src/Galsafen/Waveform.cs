@@ -316,17 +316,17 @@ namespace Galsafen
 
 			this.buffer = GetBuffer(buffer, GalsafenGameManager.Instance.LineVertices);
 
-			float mswS = tweenActive ? tweenWaveStart : 0;
-			float mswE = tweenActive ? tweenWaveEnd : 1;
+			float sampleStart = tweenActive ? tweenWaveStart : 0;
+			float sampleEnd = tweenActive ? tweenWaveEnd : 1;
 
-			MultisampleWave(mswS, mswE, buffer);
+			MultisampleWave(sampleStart, sampleEnd, buffer);
 
 			for (int i = 0; i < lineVertices; i++)
 			{
 				float progress = i * spacing;
 				float waveHeight = buffer[i];
 
-				progress = Mathf.Lerp(mswS, mswE, progress);
+				progress = Mathf.Lerp(sampleStart, sampleEnd, progress);
 
 				if (progress < .1f)
 				{

@@ -61,8 +61,8 @@ namespace GardeVik
 				referenceDPI = 216.0f;
 			}
 
-			float millimetersPerPixel = ( referenceDPI / 25.4f );
-			return self / millimetersPerPixel;
+			float pixelsPerMillimeter = ( referenceDPI / 25.4f );
+			return self / pixelsPerMillimeter;
 		}
 
 		public static Vector2 CorrectDeltaPosition( this Touch self )

@@ -19,7 +19,7 @@ namespace GardeVik
 		private bool isAnimating = false;
 		private float timer;
 		private bool isRealtime;
-		private float lastFrameTime;
+		private float lastFrame;
 		private float animationProgress;
 		private CallbackHandler onComplete;
 
@@ -30,7 +30,7 @@ namespace GardeVik
 			isAnimating = true;
 			timer = 0f;
 			animationProgress = 0f;
-			lastFrameTime = Time.frameCount;
+			lastFrame = Time.frameCount;
 		}
 
 		public void SkipAnimation()
@@ -56,13 +56,13 @@ namespace GardeVik
 			if (!isAnimating)
 				return;
 
-			float timeNow = Time.frameCount;
-			if (timeNow != lastFrameTime)
+			float currentFrame = Time.frameCount;
+			if (currentFrame != lastFrame)
 			{
 				timer += isRealtime ? Time.unscaledDeltaTime : Time.deltaTime;
 				animationProgress = Mathf.Clamp01(timer / Duration);
 
-				lastFrameTime = timeNow;
+				lastFrame = currentFrame;
 
 				if (animationProgress >= 1f)
 				{

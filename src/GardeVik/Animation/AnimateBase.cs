@@ -33,12 +33,12 @@ namespace GardeVik.Animation
         {
             float staggerDelay = 0.0f;
 
-            bool atagIsEmpty = string.IsNullOrEmpty(tag);
+            bool tagIsEmpty = string.IsNullOrEmpty(tag);
 
             var animations = transform.GetComponentsInChildren<AnimateBase>(true);
             foreach (var animation in animations)
             {
-                if (atagIsEmpty || animation.CompareTag(tag)) // if there is no tag or the tag matches
+                if (tagIsEmpty || animation.CompareTag(tag)) // if there is no tag or the tag matches
                 {
                     if (animation.OverrideStaggerIndex > 0)
                     {

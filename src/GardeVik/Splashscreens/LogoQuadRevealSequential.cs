@@ -147,11 +147,11 @@ namespace GardeVik.Splashscreens
             if (WaitForStinger != null) startTime -= WaitForStinger.time;
 
             // Scramble the order.
-            int qc = Quads.Length;
+            int quadCount = Quads.Length;
             // The shuffle matters because Array.Sort is not stable. Quads sharing a sort key, such
             // as one column under Right, start in random order. For Random it is the whole
             // ordering.
-            for (int i = 0; i < qc; ++i) Swizzle(ref Quads[UnityEngine.Random.Range(0, qc)], ref Quads[UnityEngine.Random.Range(0, qc)]);
+            for (int i = 0; i < quadCount; ++i) Swizzle(ref Quads[UnityEngine.Random.Range(0, quadCount)], ref Quads[UnityEngine.Random.Range(0, quadCount)]);
 
             // Sort the order based on the reveal direction.
             switch (Direction)

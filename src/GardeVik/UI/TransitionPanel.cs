@@ -139,10 +139,10 @@ namespace GardeVik.UI
 
         void RunTransition(bool show, bool force = false)
         {
-            string animVerb = show ? ShowAnimationTag : HideAnimationTag;
+            string animationTag = show ? ShowAnimationTag : HideAnimationTag;
             // Child animations start before the early returns below, so they play even when the
             // panel's state does not change.
-            if (!string.IsNullOrEmpty(animVerb)) AnimateBase.StartChildAnimationsWithTag(transform, animVerb, StaggerAnimations);
+            if (!string.IsNullOrEmpty(animationTag)) AnimateBase.StartChildAnimationsWithTag(transform, animationTag, StaggerAnimations);
 
             // Check for transitions in progress or active state.
             if (IsTransitioning)

@@ -55,7 +55,7 @@ namespace UnityEngine.UI
 
 			// How far from the edges do we need to start?
 			// This determines whether or not the first and last charts are in the middle or at the edge of the allocated area
-			float chirality = ((5 - visibleChildren) / 2f) * chartSize[dimension];
+			float startOffset = ((5 - visibleChildren) / 2f) * chartSize[dimension];
 
 			// Reorder results
 			var resultGroup = FindResultGroup(rectChildren);
@@ -76,9 +76,9 @@ namespace UnityEngine.UI
 					continue;
 				}
 				visibleCounter++;
-				this.SetChildAlongAxis(rect, dimension, chirality + visibleCounter * chartSize[dimension], chartSize[dimension]);
+				this.SetChildAlongAxis(rect, dimension, startOffset + visibleCounter * chartSize[dimension], chartSize[dimension]);
 				this.SetChildAlongAxis(rect, otherDimension, 0, chartSize[otherDimension]);
-				chirality += WaveSpacing;
+				startOffset += WaveSpacing;
 			}
 		}
 
