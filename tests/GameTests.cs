@@ -65,7 +65,7 @@ namespace Tests
 	public class GameTests : GameWorld
 	{
 		[Fact]
-		public void J1_SplashRevealsTheLogoThenActivatesTheGameScene()
+		public void SplashRevealsTheLogoThenActivatesTheGameScene()
 		{
 			Scenes.Register();
 			SceneManager.LoadScene(0);
@@ -96,7 +96,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J2_TitleThenTheSavedStageSlidesIn()
+		public void TitleThenTheSavedStageSlidesIn()
 		{
 			StartGame(savedStage: 2);
 			Host.Step();
@@ -129,7 +129,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J3_DragsSolveTheStageAndTheNextOneComes()
+		public void DragsSolveTheStageAndTheNextOneComes()
 		{
 			PlayFirstStage();
 			WaveGenerator w = Game.InputWaves.Single();
@@ -160,7 +160,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J3_DragsOutsideAWaveOrDuringATransitionChangeNothing()
+		public void DragsOutsideAWaveOrDuringATransitionChangeNothing()
 		{
 			StartGame();
 			Host.Run(Gm.TitleDuration + 3.2f);
@@ -191,7 +191,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J4_StagesFollowTheirIndexAndSeed()
+		public void StagesFollowTheirIndexAndSeed()
 		{
 			StartGame();
 			Host.Step();
@@ -233,7 +233,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J5_EachVisibleWaveDrawsItsValues()
+		public void EachVisibleWaveDrawsItsValues()
 		{
 			PlayFirstStage(savedStage: 1);
 			Stage stage = GalsafenGameManager.CurrentStage;
@@ -291,7 +291,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J6_TheLastStageCompletesTheGameAndInfiniteStagesFollow()
+		public void TheLastStageCompletesTheGameAndInfiniteStagesFollow()
 		{
 			PlayFirstStage(savedStage: 11);
 			Assert.Equal(12, Gm.CurrentStageIndex);
@@ -324,7 +324,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J7_SongsCrossFadeAndTheMuteTogglesDriveTheMixer()
+		public void SongsCrossFadeAndTheMuteTogglesDriveTheMixer()
 		{
 			StartGame();
 			Host.Run(2.5f);

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>J20-J22: mounts, sensors and colliders, body actions.</summary>
+	/// <summary>Mounts, sensors and colliders, body actions.</summary>
 	public class KitPlayTests : World
 	{
 		static Mount NewMount(string name, GameObject root, Vector3 position, float turn)

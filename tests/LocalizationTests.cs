@@ -36,7 +36,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J11_FrenchSystemLanguageLocalizesTheMenuAndTheDropdownAndSavedPreferenceChangeIt()
+		public void FrenchSystemLanguageLocalizesTheMenuAndTheDropdownAndSavedPreferenceChangeIt()
 		{
 			CultureInfo ui = CultureInfo.CurrentUICulture, culture = CultureInfo.CurrentCulture;
 			CultureInfo.CurrentUICulture = CultureInfo.CurrentCulture = new CultureInfo("fr-FR");

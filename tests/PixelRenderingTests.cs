@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>J23: pixel rendering, frames run by the frame loop.</summary>
+	/// <summary>Pixel rendering, frames run by the frame loop.</summary>
 	public class PixelRenderingTests : World
 	{
 		/// <summary>Calls back from Update, as a game's script draws each frame.</summary>

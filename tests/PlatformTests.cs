@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Purchases, store links, analytics, sign-in and achievements in the game scene (J8, J9, J10, J12).</summary>
+	/// <summary>Purchases, store links, analytics, sign-in and achievements in the game scene.</summary>
 	public class PlatformTests : World
 	{
 		GameObject root;
@@ -28,7 +28,7 @@ namespace Tests
 		AchievementAsset fiveWaves;
 
 		[Fact]
-		public void J8_PurchaseScreenTiersUnpaidPaidAndRestore()
+		public void PurchaseScreenTiersUnpaidPaidAndRestore()
 		{
 			StartGame(8);
 			Assert.True(store.StoreInitialized);
@@ -77,7 +77,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J8_PromptedOnceOnlyWhileBothProductsAreAvailable()
+		public void PromptedOnceOnlyWhileBothProductsAreAvailable()
 		{
 			StartGame(9);
 			Assert.True(pay.PurchasePanel.gameObject.activeSelf);
@@ -101,7 +101,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J8_WithoutAStoreReviewIsAskedAndRestoreNeverAnswers()
+		public void WithoutAStoreReviewIsAskedAndRestoreNeverAnswers()
 		{
 			var unlisted = Asset<ProductAsset>(p => p.ProductID = "supporter.unlisted");
 			StartGame(0, unlisted);
@@ -131,7 +131,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J9_StoreLinksOpenEachStoresAddress()
+		public void StoreLinksOpenEachStoresAddress()
 		{
 			var app = Asset<AppAsset>(a => { a.AppleName = "Gal Safen"; a.AppleID = "123"; a.GoogleID = "com.gardevik.galsafen"; });
 			var dev = Asset<DeveloperAsset>(d => { d.AppleName = "Garde Vik"; d.GoogleName = "Garde Vik"; d.GoogleID = "555"; });
@@ -162,7 +162,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J12_GameEventsReachAnalytics()
+		public void GameEventsReachAnalytics()
 		{
 			StartGame(9);
 			CompleteStage();
@@ -183,7 +183,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J10_SignInAchievementAfterStageFiveAndSignOut()
+		public void SignInAchievementAfterStageFiveAndSignOut()
 		{
 			int signedIn = 0, whenIn = 0, whenOut = 0, unlocked = 0;
 			StartGame(4);
@@ -214,7 +214,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void J10_UnlockWaitsForSignInAndNeedsAnId()
+		public void UnlockWaitsForSignInAndNeedsAnId()
 		{
 			PlayerPrefs.SetInt("PlatformAutomaticSignIn", 0);
 			root = new GameObject("Platform");
