@@ -303,12 +303,12 @@ namespace Example
 			var sine = Scenes.Asset<WaveShape>("Sine");
 			sine.Shape = WaveShape.Shapes.Sine;
 			sine.SmoothAmount = 1;
-			var saw = Scenes.Asset<WaveShape>("Tooth");
-			saw.Shape = WaveShape.Shapes.Custom;
-			saw.MinimumStage = 5;
-			saw.Curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
+			var triangle = Scenes.Asset<WaveShape>("Tooth");
+			triangle.Shape = WaveShape.Shapes.Custom;
+			triangle.MinimumStage = 5;
+			triangle.Curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0));
 			Generator.WaveShapes = Scenes.Asset<WaveShapeCollection>("Wave Shapes");
-			Generator.WaveShapes.Shapes = new[] { sine, saw };
+			Generator.WaveShapes.Shapes = new[] { sine, triangle };
 			Generator.ColorPalettes = new[]
 			{
 				Palette("Ocean", new Color(0.05f, 0.1f, 0.2f), new Color(0.3f, 0.8f, 1f), new Color(1f, 0.6f, 0.3f)),

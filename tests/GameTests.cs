@@ -197,7 +197,7 @@ namespace Tests
 			Host.Step();
 			GameGenerator gen = Game.Generator;
 			Stage[] stages = Game.Generator.GetComponentsInChildren<Stage>(true);
-			Assert.Equal(Enumerable.Range(1, 12).Select(i => "Wave " + i), stages.Select(s => s.name));
+			Assert.Equal(Enumerable.Range(1, GameScene.StageCount).Select(i => "Wave " + i), stages.Select(s => s.name));
 			Func<Stage, int> waves = s => s.GetComponentsInChildren<Transform>(true).Count(t => t.CompareTag("Input"));
 			Assert.Equal(new[] { 1, 2, 2, 2, 2, 2, 2, 2, 2, 2, 2, 3 }, stages.Select(waves));
 			Assert.Equal(new[] { 0, 0, 0, 0, 1, 1, 1, 1, 1, 0, 0, 0 }, stages.Select(s => Array.IndexOf(Game.StagePrefabs.Select(p => p.GetComponent<Stage>().Style).ToArray(), s.Style)));
@@ -228,7 +228,7 @@ namespace Tests
 
 			// Regenerating a range rebuilds each stage in it, the first one too; a prefab without a Stage builds none.
 			gen.GenerateStages(3, 5);
-			Assert.Equal(Enumerable.Range(1, 12).Select(i => "Wave " + i), gen.GetComponentsInChildren<Stage>(true).Where(s => s.StageIndex <= 12).Select(s => s.name));
+			Assert.Equal(Enumerable.Range(1, GameScene.StageCount).Select(i => "Wave " + i), gen.GetComponentsInChildren<Stage>(true).Where(s => s.StageIndex <= GameScene.StageCount).Select(s => s.name));
 			Assert.Null(gen.GenerateStage(21, new GameObject("Plain"), gen.StageColorPalette(20)));
 		}
 

@@ -106,10 +106,10 @@ namespace Tests
 			Assert.Equal(MeshTopology.Points, dots.GetComponent<MeshFilter>().sharedMesh.topology);
 
 			// Transforms: local points, last first, a line only between neighbours both present
-			Mesh links3 = chain.GetComponent<MeshFilter>().sharedMesh;
-			Assert.Equal(MeshTopology.Lines, links3.topology);
-			Assert.Equal(new[] { new Vector3(2, 1, 0), new Vector3(1, 0, 0), new Vector3(0, -10, 0) }, links3.vertices);
-			Assert.Equal(new[] { 0, 1 }, links3.GetIndices(0));
+			Mesh chainMesh = chain.GetComponent<MeshFilter>().sharedMesh;
+			Assert.Equal(MeshTopology.Lines, chainMesh.topology);
+			Assert.Equal(new[] { new Vector3(2, 1, 0), new Vector3(1, 0, 0), new Vector3(0, -10, 0) }, chainMesh.vertices);
+			Assert.Equal(new[] { 0, 1 }, chainMesh.GetIndices(0));
 
 			Mesh droop = vine.GetComponent<MeshFilter>().sharedMesh;
 			Assert.Equal(5, droop.vertexCount);
@@ -120,12 +120,12 @@ namespace Tests
 			links[2].position = new Vector3(3, 10, 0);
 			loop.Points.Add(new Vector3(5, 5, 0));
 			Host.Step();
-			Assert.Equal(new Vector3(3, 0, 0), links3.vertices[0]);
+			Assert.Equal(new Vector3(3, 0, 0), chainMesh.vertices[0]);
 			Assert.Equal(3, mesh.vertexCount);
 			// A link gone: no line joins the two left
 			UnityEngine.Object.DestroyImmediate(links[1].gameObject);
 			Host.Step();
-			Assert.Empty(links3.GetIndices(0));
+			Assert.Empty(chainMesh.GetIndices(0));
 		}
 
 		[Fact]

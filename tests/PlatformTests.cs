@@ -267,7 +267,7 @@ namespace Tests
 			return log.ToString();
 		}
 
-		/// <summary>The game scene's objects that these jobs use, started from a saved stage.</summary>
+		/// <summary>The game scene's objects that these tests use, started from a saved stage.</summary>
 		void StartGame(int savedStage, params ProductAsset[] extraProducts)
 		{
 			PlayerPrefs.SetInt("Stage", savedStage);
@@ -359,9 +359,9 @@ namespace Tests
 		string PriceLabel(ProductAsset product)
 		{
 			string shown = null;
-			var label = Make<BindTextToProductPrice>(root.transform);
-			label.Product = product;
-			label.OnChange.AddListener(s => shown = s);
+			var price = Make<BindTextToProductPrice>(root.transform);
+			price.Product = product;
+			price.OnChange.AddListener(s => shown = s);
 			Host.Step();
 			return shown;
 		}

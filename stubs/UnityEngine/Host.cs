@@ -423,7 +423,7 @@ namespace UnityEngine
 			}
 			finally { s_suspended = false; }
 			RefreshActivation(clone);
-			return original is GameObject ? (Object)clone : (Object)map[original];
+			return original is GameObject ? clone : (Object)map[original];
 		}
 
 		static GameObject CloneObject(GameObject source, Dictionary<object, object> map)
