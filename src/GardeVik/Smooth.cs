@@ -19,7 +19,7 @@ namespace GardeVik
 		private bool isAnimating = false;
 		private float timer;
 		private bool isRealtime;
-		private float lastFrame;
+		private int lastFrame;
 		private float animationProgress;
 		private CallbackHandler onComplete;
 
@@ -56,7 +56,7 @@ namespace GardeVik
 			if (!isAnimating)
 				return;
 
-			float currentFrame = Time.frameCount;
+			int currentFrame = Time.frameCount;
 			if (currentFrame != lastFrame)
 			{
 				timer += isRealtime ? Time.unscaledDeltaTime : Time.deltaTime;
